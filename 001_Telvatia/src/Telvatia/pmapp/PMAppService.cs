@@ -1,0 +1,31 @@
+/*
+ * Base service for plug-ins that gives subclasses the services proxy of the current choreography
+ * environment and passes notifications on to BasicService unchanged.
+ */
+using PMCode.view.tpa;
+using Telvatia.Portable.Choreography;
+using Telvatia.Portable.Choreography.ChoreographerEnvironment;
+using Telvatia.Portable.Choreography.Message;
+using Telvatia.Portable.Choreography.Services;
+using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
+using Telvatia.Utils;
+using Telvatia.Windows.BasicServices.Choreography;
+using PMCode.models.tpa;
+using System.Windows.Controls;
+
+namespace telvatia.pmapp
+{
+    public class PMAppService : BasicService
+    {
+        protected ChoreographyServicesProxy ProxyManager
+        {
+            // Looked up from the current environment on each access, so it follows whichever
+            // environment is current.
+            get { return ChoreographyEnvironment.getCurrentEnvironment<StandardChoreographyEnvironment>().ServicesProxy; }
+        }
+        public override bool Notificar(XFIPAMSG msg)
+        {
+            return base.Notificar(msg);
+        }
+    }
+}

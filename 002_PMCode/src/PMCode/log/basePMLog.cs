@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PMCode.log
+{
+    /// <summary>
+    /// Base implementantion of IPMLog interface and serves as parent for all logs.
+    /// </summary>
+    public abstract class basePMLog : IPMLog
+    {
+        /// <summary>
+        /// A valid trace id that is safe to use for tasks when trace zero is not given.
+        /// </summary>
+        public string TraceZeroId { get; set; } = "";
+        public abstract string CorpusId { get; set; }
+
+
+
+        public abstract void addTrace(PMTrace t);
+        public abstract long Count();
+        public abstract bool ExistsTrace(string id);
+        public abstract PMTrace getTracebyId(string id);
+        public abstract IEnumerable<PMTrace> IterateTraces();
+
+        public virtual PMTrace InsertEventByStartTime(PMEvent ev)
+        {
+            //Copiar una traza de la mpl en una generica
+
+            //en esta caso evitamos los objetos y creamos nuevos
+
+            if (!ExistsTrace(ev.SampleId))
+            {
+                var t = new PMTrace();
+                t.SampleId = ev.SampleId;
+                t.Append(ev);
+
+                this.addTrace(t);
+                return t;
+            }
+            else
+            {
+                var t = this.getTracebyId(ev.SampleId);
+                t.InsertByStartTime(ev);
+                this.addTrace(t);
+                return t;
+            }
+        }
+    }
+}

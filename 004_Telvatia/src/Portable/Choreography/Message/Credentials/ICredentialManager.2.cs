@@ -1,0 +1,10 @@
+namespace Telvatia.Portable.Choreography.Message.Credentials
+{
+    /// <summary>
+    /// Decides whether a login and password pair may access the resource named by ResourceID.
+    /// </summary>
+    public interface ICredentialManager
+    {
+        bool EvaluateCredential(string ResourceID, string login, string password);
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace Telvatia.Portable.Choreography.Serializator.XSDType
+{
+	public class SerializadorDouble : ISerializador
+	{
+		public Type getObjectType()
+		{
+			return typeof(Double);
+		}
+
+		public string getObjectXSDName()
+		{
+			return "xs:double";
+		}
+
+		public string Serializa(object d)
+		{
+			return d.ToString();
+		}
+
+		public object Deserializa(string d)
+		{
+			return Double.Parse(d);
+		}
+
+		public object getDefault()
+		{
+			return (Double)0;
+		}
+
+
+	}
+}

@@ -1,0 +1,44 @@
+using Telvatia.Portable.Choreography.Serializator.XSDType;
+using System;
+
+namespace Telvatia.Portable.Choreography.Serializator.XSDType
+{
+    public class ConvertidorTipoXSD2
+    {
+        private static SerializadorObjetos2 objser = new SerializadorObjetos2();
+        public static bool TipoValido(Type t)
+        {
+            return objser.TipoSerializable(t);
+        }
+
+        public static string ToXSDType(object obj, out string tipo)
+        {
+            return objser.Serializar(obj, out tipo);
+        }
+
+        public static string ToXSDType(Type t)
+        {
+            return objser.getXSDName(t);
+        }
+
+        public static Type FromXSDType(string t)
+        {
+            return objser.getTypefromXsdName(t);
+        }
+
+        public static object FromXSDType(string s, string tipo)
+        {
+            return objser.Deserializar(s, tipo);            
+        }
+
+        public static object FromXSDType(string s, Type tipo)
+        {
+            return objser.Deserializar(s, ToXSDType(tipo));
+        }
+
+        public static object DefaultFromXSDType(string t)
+        {
+            return objser.getDefaultObject(t);
+        }
+    }
+}

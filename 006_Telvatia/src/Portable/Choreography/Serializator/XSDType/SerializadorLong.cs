@@ -1,0 +1,37 @@
+using System;
+
+namespace Telvatia.Portable.Choreography.Serializator.XSDType
+{
+    public class SerializadorLong : ISerializador
+    {
+        #region ISerializador Members
+
+        public object getDefault()
+        {
+            return 0L;
+        }
+
+        public Type getObjectType()
+        {
+            return typeof(long);
+        }
+
+        public string getObjectXSDName()
+        {
+            return "xs:long";
+        }
+
+
+        public string Serializa(object d)
+        {
+            return d.ToString();
+        }
+
+        public object Deserializa(string d)
+        {
+            return long.Parse(d);
+        }
+
+        #endregion ISerializador Members
+    }
+}

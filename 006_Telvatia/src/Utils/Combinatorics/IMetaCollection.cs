@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+
+namespace Telvatia.Utils.Combinatorics
+{
+    /// <summary>
+    /// An enumerable of IList&lt;T&gt; results that also reports its count as a long and its
+    /// generation option.
+    /// </summary>
+    internal interface IMetaCollection<T> : IEnumerable<IList<T>>
+    {
+        long Count { get; }
+        GenerateOption Type { get; }
+        int UpperIndex { get; }
+        int LowerIndex { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telvatia.Utils
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class ConfigurationHelper
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Telvatia.Utils
+{
+    /// <summary>
+    /// Stores and reads untyped values by name.
+    /// </summary>
+    public interface IDataRepository
+    {
+        object getData(string name);
+        void setData(string name, object val);
+    }
+}

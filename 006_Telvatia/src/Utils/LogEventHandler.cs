@@ -1,0 +1,6 @@
+namespace Telvatia.Utils
+{
+    /// <summary>Tipo de manjador de evento para capturar los Logs del framewoork, que capturan cadenas que representan
+    /// el DataSet </summary>
+    public delegate void LogEventHandler(int verbo, string msg);
+}
