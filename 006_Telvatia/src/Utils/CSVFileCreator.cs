@@ -180,8 +180,7 @@ namespace Telvatia.Utils
         {
             if(o.GetType() == typeof(System.DateTime))
             {
-                // Uses the 12-hour "hh" without an AM/PM marker, so 13:05 and 01:05 print alike.
-                return ((System.DateTime)o).ToString("dd/MM/yyyy hh:mm:ss.fff");
+                return ((System.DateTime)o).ToString("dd/MM/yyyy HH:mm:ss.fff");
             }
             return o.ToString();
         }

@@ -1,0 +1,130 @@
+/*
+ * Base of every object that carries metadata: the string indexer writes through to a real public
+ * property of that name, and keeps any other key as a metadata entry in Properties.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace Telvatia.Utils.Metadata
+{
+    [Serializable]
+    public class DynamicMetaData
+    {
+        /// <summary>
+        /// The metadata entries: every key that is not a real property of the object.
+        /// </summary>
+        public Dictionary<string, object> Properties { get; set; } = new Dictionary<string, object>();
+
+        public object this[string name]
+        {
+            get
+            {
+                PropertyInfo pi = getRealProperty(name);
+                if (pi != null)
+                    return getPropertyInfoData(pi);
+                object val;
+                return Properties.TryGetValue(name, out val) ? val : null;
+            }
+            set
+            {
+                PropertyInfo pi = getRealProperty(name);
+                if (pi == null)
+                    Properties[name] = value;
+                else if (pi.CanWrite)
+                    pi.SetValue(this, ConvertValue(value, pi.PropertyType));
+            }
+        }
+
+        public Dictionary<string, object> getMetaData()
+        {
+            return new Dictionary<string, object>(Properties);
+        }
+
+        /// <summary>
+        /// Real properties and metadata in one dictionary; nested metadata objects become dictionaries.
+        /// </summary>
+        public Dictionary<string, object> ToDictionary()
+        {
+            var d = new Dictionary<string, object>();
+            foreach (var pi in getRealProperties())
+                d[pi.Name] = ToDictionaryValue(getPropertyInfoData(pi));
+            foreach (var kv in Properties)
+                d[kv.Key] = ToDictionaryValue(kv.Value);
+            return d;
+        }
+
+        public void LoadFromDictionary(IDictionary<string, object> dict)
+        {
+            foreach (var kv in dict)
+            {
+                object val = kv.Value;
+                var nested = val as IDictionary<string, object>;
+                if (nested != null)
+                {
+                    PropertyInfo pi = getRealProperty(kv.Key);
+                    val = ObjectFromDictionary(nested, pi != null ? pi.PropertyType : typeof(object));
+                }
+                this[kv.Key] = val;
+            }
+        }
+
+        public virtual T ConvertTo<T>()
+        {
+            var res = (DynamicMetaData)Activator.CreateInstance(typeof(T));
+            res.LoadFromDictionary(ToDictionary());
+            return (T)(object)res;
+        }
+
+        /// <summary>
+        /// Rebuilds a nested object: a metadata type gets its own instance, anything else stays a dictionary.
+        /// </summary>
+        protected virtual object ObjectFromDictionary(IDictionary<string, object> dict, Type type)
+        {
+            if (typeof(DynamicMetaData).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                var obj = (DynamicMetaData)Activator.CreateInstance(type);
+                obj.LoadFromDictionary(dict);
+                return obj;
+            }
+            return dict;
+        }
+
+        protected object getPropertyInfoData(PropertyInfo pi)
+        {
+            if (pi.GetIndexParameters().Length > 0 || !pi.CanRead)
+                return null;
+            return pi.GetValue(this);
+        }
+
+        private IEnumerable<PropertyInfo> getRealProperties()
+        {
+            return GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(pi => pi.DeclaringType != typeof(DynamicMetaData) && pi.CanRead && pi.GetIndexParameters().Length == 0);
+        }
+
+        private PropertyInfo getRealProperty(string name)
+        {
+            return getRealProperties().FirstOrDefault(pi => pi.Name == name);
+        }
+
+        private static object ToDictionaryValue(object val)
+        {
+            var md = val as DynamicMetaData;
+            return md != null ? md.ToDictionary() : val;
+        }
+
+        private static object ConvertValue(object value, Type type)
+        {
+            if (value == null || type.IsInstanceOfType(value))
+                return value;
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target.IsEnum)
+                return Enum.Parse(target, value.ToString());
+            if (target == typeof(Guid))
+                return new Guid(value.ToString());
+            return Convert.ChangeType(value, target, System.Globalization.CultureInfo.CurrentCulture);
+        }
+    }
+}
