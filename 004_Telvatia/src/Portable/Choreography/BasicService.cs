@@ -4,13 +4,10 @@ using Telvatia.Portable.Choreography.Message;
 
 using System.Reflection;
 using System.Linq;
-using Telvatia.Portable.Utils.Serialization.DataSets.Colecciones;
 using Telvatia.Portable.Choreography.Wrapper;
 
 namespace Telvatia.Portable.Choreography
 {
-    public delegate void OnPropagateCommandEvent(object sender, XFIPAMSG msg);
-
     public class BasicService : IServicio
     {
         public event OnPropagateCommandEvent OnPropagateCommand;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Telvatia.Portable.Utils;
-using Telvatia.Portable.Utils.Serialization.DataSets.Colecciones;
 using System.Reflection;
 using Telvatia.Portable.Utils.Serialization;
 using Telvatia.Portable.Choreography.Serializator.XSDType;

@@ -13,6 +13,13 @@ namespace Telvatia.Portable.Choreography.Message
 		//Mensaje de administración de coordinator
 		admin,
 		//No specificat --> No hace falta que el coordinator responda un missatge
-		nospecified
+		nospecified,
+		//Tipos de mensaje de agente (XFIPAMSGHelper)
+		ASN,
+		XFIPAAGENTINFO,
+		XFIPAAGENTQUERY,
+		XFIPAAGENTSERVICE,
+		XFIPAAGENTREQUEST,
+		Unknown
 	}
 }

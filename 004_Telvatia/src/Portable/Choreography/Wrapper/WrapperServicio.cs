@@ -1,6 +1,5 @@
 using System;
 using Telvatia.Portable.Choreography.Message;
-using Telvatia.Portable.Utils.Serialization.DataSets.Colecciones.Basicas;
 
 namespace Telvatia.Portable.Choreography.Wrapper
 {

@@ -16,12 +16,12 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType
 
 		private string Serializa(DateTime d)
 		{
-			return d.ToString("dd/MM/yyyy HH:mm:ss");
+			return d.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public object Deserializa(string d)
 		{
-			return DateTime.Parse(d);
+			return DateTime.ParseExact(d, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public string Serializa(object d)

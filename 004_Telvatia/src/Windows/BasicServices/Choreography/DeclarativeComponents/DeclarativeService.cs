@@ -1,7 +1,4 @@
 using Telvatia.Portable.Choreography;
-using Telvatia.Portable.Utils.Serialization.DataSets.Colecciones;
-using Telvatia.Portable.Utils.Serialization.DataSets.Colecciones.Basicas;
-using Telvatia.Portable.Utils.Serialization.StreamedConfig;
 using Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents;
 using Telvatia.Windows.Utils.Reflection;
 using System;

@@ -4,10 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents;
-using Telvatia.Portable.Choreography.Choreographer;
+using static Telvatia.Portable.Choreography.Choreographer;
 using Telvatia.Windows.Utils.Net;
 using System.Net.Sockets;
-using Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents.Services.XFSPServices;
 using System.IO;
 
 namespace Telvatia.Windows.BasicServices.Choreography

@@ -11,7 +11,7 @@ namespace Telvatia.Windows.Utils.Serialization {
     /// <summary>
     /// Facilita funciones para usar con el API de XML.
     /// </summary>
-    public class XMLHelper {
+    public static class XMLHelper {
         /// <summary>
         /// Anyada la declaracion a un documento XML
         /// </summary>
@@ -20,7 +20,7 @@ namespace Telvatia.Windows.Utils.Serialization {
         /// <param name="codificacion">Codificacion.</param>
         /// <param name="standalone">Standalone.</param>
         /// <returns>Nodo recien creado.</returns>
-        public static XmlDeclaration AnyadirDeclaracion(XmlDocument doc, string version, string codificacion, string standalone) {
+        public static XmlDeclaration AnyadirDeclaracion(this XmlDocument doc, string version, string codificacion, string standalone) {
             XmlDeclaration xmlDeclaration = doc.CreateXmlDeclaration(version, codificacion, standalone);
             doc.AppendChild(xmlDeclaration);
             return xmlDeclaration;
@@ -35,7 +35,7 @@ namespace Telvatia.Windows.Utils.Serialization {
         /// <param name="nombre"></param>
         /// <param name="valor"></param>
         /// <returns>Nodo recien creado.</returns>
-        public static XmlNode AppendNodo(XmlDocument doc, XmlNode padre, string nombre, string valor) {
+        public static XmlNode AppendNodo(this XmlDocument doc, XmlNode padre, string nombre, string valor = "") {
             return AppendNodo(doc, padre, nombre, valor, new Dictionary<string, string>());
         }
 
@@ -49,7 +49,7 @@ namespace Telvatia.Windows.Utils.Serialization {
         /// <param name="valor"></param>
         /// <param name="Attributos"></param>
         /// <returns>Nodo recien creado.</returns>
-        public static XmlNode AppendNodo(XmlDocument doc, XmlNode padre, string nombre, string valor, Dictionary<string, string> Attributos) {
+        public static XmlNode AppendNodo(this XmlDocument doc, XmlNode padre, string nombre, string valor, Dictionary<string, string> Attributos) {
             XmlNode nuevoHijo = AppendElementNode(doc, nombre, valor, Attributos);
             if (padre == null)
                 doc.AppendChild(nuevoHijo);
@@ -65,7 +65,7 @@ namespace Telvatia.Windows.Utils.Serialization {
         /// <param name="padre"></param>
         /// <param name="hijos"></param>
         /// <returns>Nodo recien creado.</returns>
-        public static XmlNode AppendNodo(XmlDocument doc, XmlNode padre, XmlNode hijos) {
+        public static XmlNode AppendNodo(this XmlDocument doc, XmlNode padre, XmlNode hijos) {
             XmlNode nuevoHijo = doc.ImportNode(hijos, true);
             if (padre == null)
                 doc.AppendChild(nuevoHijo);

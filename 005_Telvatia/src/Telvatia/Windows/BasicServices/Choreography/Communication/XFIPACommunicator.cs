@@ -3,6 +3,7 @@ using Telvatia.Portable.Choreography;
 using Telvatia.Portable.Choreography.Message;
 using Telvatia.Portable.Utils.Compression;
 using Telvatia.Portable.Utils.Security.Cryptography;
+using Telvatia.Windows.Utils.Security.Cryptography;
 using System;
 using System.IO;
 using System.Text;
@@ -188,7 +189,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.Communication
                     break;
 
                 case AESAlgorithm:
-                    return AESCodificador.Encriptar(msg, key);
+                    return RijndaelCodificador.Encriptar(msg, key);
 
                 case BlowFishAlgorithm:
                     return FBlowFish.Encriptar(msg, key);
@@ -208,7 +209,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.Communication
                 case NoneEncription:
                     break;
                 case AESAlgorithm:
-                    return AESCodificador.Desencriptar(msg, key);
+                    return RijndaelCodificador.Desencriptar(msg, key);
                 case BlowFishAlgorithm:
                     return FBlowFish.Desencriptar(msg, key);
             }

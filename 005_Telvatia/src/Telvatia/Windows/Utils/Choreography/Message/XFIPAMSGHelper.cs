@@ -219,7 +219,7 @@ namespace Telvatia.Windows.Utils.Choreography.Message
                 att.Clear();
                 // The converter returns the XSD text of the value and sets ret to its XSD type
                 // name, stored in the type attribute so SOAPMSGFromXML can convert it back.
-                String content = Portable.Choreography.Serializator.XSDType.ConvertidorTipoXSD.ToXSDType(msg.parametros[nom], ref ret);
+                String content = Portable.Choreography.Serializator.XSDType.ConvertidorTipoXSD.ToXSDType(msg.parametros[nom], out ret);
                 att.Add("type", ret);
                 doc.AppendNodo(method, nom, content, att);
             }
