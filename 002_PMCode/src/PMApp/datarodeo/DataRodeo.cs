@@ -322,13 +322,13 @@ namespace PMApp.datarodeo
         /// </summary>
         public override void Extract(Dictionary<string, string> line, IPMLog target)
         {
-            // A new trace is built for an unknown id but never added to target, so its metadata is
-            // only kept when the trace already exists.
+            // A new trace is built for an unknown id and added to target.
             PMTrace t = new PMTrace() { SampleId = line[idField] };
             if (target.ExistsTrace(line[idField]))
             {
                 t = target.getTracebyId(line[idField]);
             }
+            else target.addTrace(t);
             //Extract Metadata
             if (TraceDataField.Alias != "")
             {

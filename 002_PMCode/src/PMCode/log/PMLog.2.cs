@@ -11,8 +11,14 @@ namespace PMCode.log
     /// </summary>
     /// <typeparam name="T">Concrete type of descendant of PMTrace</typeparam>
     [Serializable]
-    public class PMLog<T> : PMLog where T : PMTrace
+    public class PMLog<T> : PMLog, IPMLog where T : PMTrace
     {
+        // Seen as an IPMLog (by filters and discovery), the log answers with its typed members,
+        // which the stored logs (zip, folder) override.
+        void IPMLog.addTrace(PMTrace t) { addTrace((T)t); }
+        PMTrace IPMLog.getTracebyId(string id) { return getTracebyId(id); }
+        IEnumerable<PMTrace> IPMLog.IterateTraces() { return IterateTypedTraces(); }
+        PMTrace IPMLog.InsertEventByStartTime(PMEvent ev) { return InsertEventByStartTime(ev); }
 
         public virtual T this[string id]
         {

@@ -79,7 +79,7 @@ namespace PMCode.log
 
         protected override object ObjectFromDictionary(IDictionary<string, object> dict, Type type)
         {
-            var piobj = FromDictionary(dict);
+            object piobj = FromDictionary(dict);
 
             if (piobj == null)
             {

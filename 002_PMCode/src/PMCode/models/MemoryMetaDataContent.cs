@@ -3,9 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using PMCode.models;
-using PMCode.misc;
-using PMCode.prediction.core;
-using PMCode.models.xes;
 using Newtonsoft.Json;
 
 namespace PMCode.models

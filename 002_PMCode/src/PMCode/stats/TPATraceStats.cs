@@ -1,8 +1,6 @@
 using PMCode.log;
-using PMCode.misc;
 using PMCode.models;
 using PMCode.models.tpa;
-using PMCode.models.xes;
 using System;
 using System.Collections;
 using System.Collections.Generic;

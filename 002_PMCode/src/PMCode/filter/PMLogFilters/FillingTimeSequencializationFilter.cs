@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PMCode.filter.core;
 using PMCode.log;
 
-namespace PMCode.filter.PMLogFilters
+namespace PMCode.filter.pmlogfilters
 {
     public class FillingTimeSequencializationFilter : PMLogParallelFilter
     {

@@ -4,7 +4,7 @@ using PMCode.log;
 
 using Telvatia.Utils;
 
-namespace PMCode.filter.PMLogFilters
+namespace PMCode.filter.pmlogfilters
 {
     /// <summary>
     /// Filter that detects whether a pmlog has events overlapping in time

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PMCode.log;
-using PMCode.extensions.common.PMSProcessing;
 
-using PMCode.logabstraction;
-using PMCode.extensions.common.PMSModel;
 using PMCode.filter.core;
 using PMCode.algorithm.clustering;
 using PMCode.algorithm.clustering.distances;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PMCode.log;
-using PMCode.extensions.common.PMSProcessing;
 using PMCode.filter.core;
 
 namespace PMCode.filter.pmlogfilters

@@ -4,7 +4,6 @@ using PMCode.log;
 using System.Linq;
 using System.Collections.Generic;
 
-using PMCode.extensions.common.PMSProcessing;
 
 using Telvatia.Utils;
 

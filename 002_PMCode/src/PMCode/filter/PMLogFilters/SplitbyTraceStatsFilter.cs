@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PMCode.filter.core;
 using PMCode.log;
+using Telvatia.Utils;
 
 namespace PMCode.filter.pmlogfilters
 {

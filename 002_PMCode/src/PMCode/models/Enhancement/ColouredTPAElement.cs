@@ -1,4 +1,3 @@
-using PMCode.Models.DiscoveryModels;
 using Telvatia.Utils.Metadata;
 using System;
 using System.Collections.Generic;

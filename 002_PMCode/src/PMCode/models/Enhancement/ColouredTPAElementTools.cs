@@ -114,14 +114,14 @@ namespace PMCode.Models.Enhancement
 
             if (executionsnumber > 0)
             {
-                el.SetStats(STATCASENUMBER, events.Select(e => e.SampleId).Distinct().Count());
-                el.SetStats(STATSDURATIONMAX, events.Max(e => e.Duration.TotalMinutes));
-                el.SetStats(STATSDURATIONMIN, events.Min(e => e.Duration.TotalMinutes));
-                el.SetStats(STATSDURATIONAVERAGE, events.Average(e => e.Duration.TotalMinutes));
-                el.SetStats(STATSDURATIONSUM, events.Sum(e => e.Duration.TotalMinutes));
-                el.SetStats(STATSDURATIONVARIANCE, StatisticsHelper.Variance(events.Select(e => e.Duration.TotalMinutes)));
-                el.SetStats(STATSDURATIONSTANDARDDEVIATION, StatisticsHelper.StandardDeviation(events.Select(e => e.Duration.TotalMinutes)));
-                el.SetStats(STATSDURATIONMEDIAN, StatisticsHelper.Median(events.Select(e => e.Duration.TotalMinutes).ToArray()));
+                el.SetStats(STATCASENUMBER, eventssafe.Select(e => e.SampleId).Distinct().Count());
+                el.SetStats(STATSDURATIONMAX, eventssafe.Max(e => e.Duration.TotalMinutes));
+                el.SetStats(STATSDURATIONMIN, eventssafe.Min(e => e.Duration.TotalMinutes));
+                el.SetStats(STATSDURATIONAVERAGE, eventssafe.Average(e => e.Duration.TotalMinutes));
+                el.SetStats(STATSDURATIONSUM, eventssafe.Sum(e => e.Duration.TotalMinutes));
+                el.SetStats(STATSDURATIONVARIANCE, StatisticsHelper.Variance(eventssafe.Select(e => e.Duration.TotalMinutes).ToArray()));
+                el.SetStats(STATSDURATIONSTANDARDDEVIATION, StatisticsHelper.StandardDeviation(eventssafe.Select(e => e.Duration.TotalMinutes).ToArray()));
+                el.SetStats(STATSDURATIONMEDIAN, StatisticsHelper.Median(eventssafe.Select(e => e.Duration.TotalMinutes).OrderBy(d => d).ToArray()));
                 // Average duration per case, e.g. 120 minutes total over 4 distinct cases gives
                 // 30.
                 el.SetStats(STATSDURATIONBYCASE, el.getStat(STATSDURATIONSUM) / el.getStat(STATCASENUMBER));

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PMCode.log;
 using PMCode.models.tpa.attributes;
-using PMCode.algorithm.reader.xes;
 
 namespace PMCode.models.tpa
 {

@@ -255,6 +255,23 @@ namespace PMCode.models.tpa
             return true;
         }
 
+        /// <summary>
+        /// The same model as a template: nodes, node transitions, states and transitions, linked by id.
+        /// </summary>
+        public TPATemplate getTPATemplate()
+        {
+            TPATemplate t = new TPATemplate { Name = Name };
+            foreach (TPANode n in Nodes.Values)
+                t.Nodes.Add(new TPATemplate.Node { Id = n.Id, Name = n.Name, IsStartingNode = n.IsStart(), IsFinalNode = n.IsEnd() });
+            foreach (TPANodeTransition nt in NodeTransitions.Values)
+                t.NodeTransitions.Add(new TPATemplate.NodeTransition { Id = nt.Id, Expression = nt.Expression, SourceNodes = nt.SourceNodes.Select(n => n.Id).ToList(), EndNodes = nt.EndNodes.Select(n => n.Id).ToList() });
+            foreach (TPAState s in States.Values)
+                t.States.Add(new TPATemplate.State { Id = s.Id, Name = s.Name, StateNodes = s.StateNodes.Select(n => n.Id).ToList(), IsStartingState = s.IsStart(), IsFinalState = s.IsEnd() });
+            foreach (TPATransition tr in Transitions.Values)
+                t.Transitions.Add(new TPATemplate.Transition { Id = tr.Id, Name = tr.Name, Source = tr.Source.Id, End = tr.End.Id, AssociatedTransition = tr.AssociatedTransition?.Id ?? Guid.Empty });
+            return t;
+        }
+
         public void AssignLog(IPMLog log)
         {
             Associatedlog = log;

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PMCode.log;
 using PMCode.stats;
+using PMCode.models.tpa.TPA2;
 using Telvatia.Utils.Geometry;
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,7 @@ namespace PMCode.models.tpa
     }
 
     [Serializable]
-    public class TPANode : PMObject
+    public class TPAModelNode : PMObject
     {
         public string Id { get; set; }
         public string Name { get; set; }
@@ -25,7 +26,7 @@ namespace PMCode.models.tpa
     }
 
     [Serializable]
-    public class TPAState : PMObject
+    public class TPAModelState : PMObject
     {
         public string Id { get; set; }
 
@@ -33,7 +34,7 @@ namespace PMCode.models.tpa
 
     }
     [Serializable]
-    public class TPANodeTransition : PMObject
+    public class TPAModelNodeTransition : PMObject
     {
         public string Id { get; set; }
 
@@ -47,7 +48,7 @@ namespace PMCode.models.tpa
     }
 
     [Serializable]
-    public class TPATransition : PMObject
+    public class TPAModelTransition : PMObject
     {
         public string Id { get; set; }
 
@@ -79,13 +80,13 @@ namespace PMCode.models.tpa
             this.Transitions.Clear();
         }
 
-        public List<TPANode> Nodes { get; set; } = new List<TPANode>();
+        public List<TPAModelNode> Nodes { get; set; } = new List<TPAModelNode>();
 
-        public List<TPAState> States { get; set; } = new List<TPAState>();
+        public List<TPAModelState> States { get; set; } = new List<TPAModelState>();
 
-        public List<TPANodeTransition> NodeTransitions { get; set; } = new List<TPANodeTransition>();
+        public List<TPAModelNodeTransition> NodeTransitions { get; set; } = new List<TPAModelNodeTransition>();
 
-        public List<TPATransition> Transitions { get; set; } = new List<TPATransition>();
+        public List<TPAModelTransition> Transitions { get; set; } = new List<TPAModelTransition>();
 
         /// <summary>
         /// Replaces the whole contents; Clear runs first, so calling this twice does not duplicate
@@ -103,7 +104,7 @@ namespace PMCode.models.tpa
             
             foreach (var n in gui.Nodes)
             {
-                var nn = new TPANode { Id = n.Id.ToString(), Name = n.Name };
+                var nn = new TPAModelNode { Id = n.Id.ToString(), Name = n.Name };
                 TPAModelHelper.ToPMObject(n.Metadata, nn);
                 this.Nodes.Add(nn);
             }
@@ -112,13 +113,13 @@ namespace PMCode.models.tpa
             {
                 // States and transitions carry no metadata here, so theirs is not preserved across
                 // a round trip.
-                this.States.Add(new TPAState { Id = s.Id.ToString(), Name = s.Name });
+                this.States.Add(new TPAModelState { Id = s.Id.ToString(), Name = s.Name });
             }
 
 
             foreach (var t_n in gui.NodeTransitions)
             {
-                TPANodeTransition tt_n = new TPANodeTransition
+                TPAModelNodeTransition tt_n = new TPAModelNodeTransition
                 {
                     Id = t_n.Id.ToString(),
                     Expression = new string[] { t_n.Expression },
@@ -131,7 +132,7 @@ namespace PMCode.models.tpa
 
             foreach (var t in gui.Transitions)
             {
-                this.Transitions.Add(new TPATransition
+                this.Transitions.Add(new TPAModelTransition
                 {
                     Id = t.Id.ToString(),
                     Source = t.Source.ToString(),

@@ -92,7 +92,7 @@ namespace Telvatia.PMCode.Log
         public ZipFilePMLog(string file, string coleccion = "")
         {
             path = file;
-            _traces = new DictionaryZip<PMTrace>(file, coleccion) {CompresionType = ZipCompression.NoCompression };
+            _traces = new DictionaryZip<PMTrace>(file, coleccion) {CompresionType = ZipCompression.None };
         }
 
 

@@ -2,9 +2,9 @@
  * Discovers a TPA template with PALIA Light, which here works only on a log without parallel
  * events.
  */
-using PMCode.algorithm.palia.Core;
+using PMCode.algorithm.PALIA.core;
 using PMCode.filter.core;
-using PMCode.filter.PMLogFilters;
+using PMCode.filter.pmlogfilters;
 using PMCode.layout;
 using PMCode.log;
 using PMCode.models.tpa;

@@ -18,6 +18,6 @@ namespace PMCode.algorithm.ErrorCorrecting.ECPMLog
         /// <param name="AcceptedPath">Índice de la muestra especificado</param>
         /// <param name="correctionwindowLow">Ventana de corrección baja</param>
         /// <param name="correctionwindowHigh">Ventana de corrección alta</param>
-        List<PMLogCorrectingAction> getPosibleCorrectionsFromSample(PMTrace pms, int AcceptedPath, int correctionwindowLow, int correctionwindowHigh);
+        List<PMLogCorrectingAction> getPosibleCorrectionsFromSample(PMTrace pms, int AcceptedPath, int correctionwindowLow = 0, int correctionwindowHigh = 0);
     }
 }

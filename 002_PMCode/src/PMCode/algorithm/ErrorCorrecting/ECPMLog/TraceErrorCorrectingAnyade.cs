@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using PMCode.algorithm.ErrorCorrecting.ECPMLog.Operations;
-using PMCode.ecpm;
 using PMCode.log;
 
 namespace PMCode.algorithm.ErrorCorrecting.ECPMLog

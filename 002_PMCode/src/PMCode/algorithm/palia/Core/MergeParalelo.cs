@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PMCode.models.tpa;
-using PMCode.models.sampling;
-using PMCode.models.log.dao;
-using PMCode.audit;
-using PMCode.audit.analysis.verifier.algorithm;
 using PMCode.core.localizations;
 using Telvatia.Utils;
-using PMCode.models.log;
 using PMCode.log;
 
 namespace PMCode.algorithm.PALIA.core

@@ -1,4 +1,4 @@
-using PMCode.algorithm.palia.Core;
+using PMCode.algorithm.PALIA.core;
 using PMCode.core.localizations;
 using PMCode.log;
 using PMCode.models.tpa;
@@ -13,7 +13,7 @@ namespace PMCode.algorithm.PALIA.core
 
         ArbolAceptorParalelo arbol;
         MergeParalelo Merge;
-        ValdeLio.Portable.WorkFlow.PALIA.Core.OnwardMerge OMerge;
+        OnwardMerge OMerge;
 
         /// <summary>
         /// Raises the static inference event; nothing happens when no handler is attached.
@@ -26,7 +26,7 @@ namespace PMCode.algorithm.PALIA.core
         {
             arbol = new ArbolAceptorParalelo(sl);
             Merge = new MergeParalelo(sl);
-            OMerge = new ValdeLio.Portable.WorkFlow.PALIA.Core.OnwardMerge();
+            OMerge = new OnwardMerge(sl);
         }
 
         public static bool EnableLog = false;

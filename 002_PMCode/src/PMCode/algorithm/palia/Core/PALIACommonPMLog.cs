@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PMCode.log;
 
-namespace PMCode.algorithm.palia.Core
+namespace PMCode.algorithm.PALIA.core
 {
     public class PALIACommonPMLog
     {

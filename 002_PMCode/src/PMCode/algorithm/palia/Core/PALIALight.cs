@@ -1,13 +1,11 @@
 using PMCode.algorithm.PALIA.core;
-using PMCode.algorithm.petrinet.dotnotation;
 using PMCode.filter.core;
 using PMCode.log;
-using PMCode.log.PMTraceLog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace PMCode.algorithm.palia.Core
+namespace PMCode.algorithm.PALIA.core
 {
     /// <summary>
     /// The PALIA algorithm, where all the procedure is done withouth input or output.

@@ -1,5 +1,4 @@
-using PMCode.algorithm.palia.Core;
-using PMCode.algorithm.palia.Core.PMLog;
+using PMCode.algorithm.PALIA.core;
 using PMCode.core.localizations;
 using PMCode.log;
 using PMCode.models;

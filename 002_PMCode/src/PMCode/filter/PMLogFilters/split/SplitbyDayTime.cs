@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PMCode.filter.PMLogFilters;
 using PMCode.filter.core;
 using PMCode.log;
 using System.Linq;
@@ -8,7 +7,7 @@ using Telvatia.Utils;
 using PMCode.Models.Enhancement;
 using PMCode.filter.pmlogfilters;
 
-namespace PMCode.filter.PMLogFilters.split
+namespace PMCode.filter.pmlogfilters.split
 {
     public class SplitbyDayTime  : SplitTraceBasicFilter
     {

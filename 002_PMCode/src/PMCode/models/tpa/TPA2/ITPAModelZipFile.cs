@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PMCode.events;
 using PMCode.log;
 using PMCode.models.tpa.attributes;
 using PMCode.stats;

@@ -26,26 +26,26 @@ namespace PMCode.models.tpa.TPA2
             model.Clear();
             model.Name = gui.Name;
 
-            TPANode Nodonuevo;
+            TPAModelNode Nodonuevo;
 
             foreach (TPATemplate.Node n in gui.Nodes)
             {
-                Nodonuevo = new TPANode() { Id = n.Id.ToString(), Name = n.Name };
+                Nodonuevo = new TPAModelNode() { Id = n.Id.ToString(), Name = n.Name };
                 ToPMObject(n.Metadata, Nodonuevo);
                 model.Nodes.Add(Nodonuevo);
             }
 
             foreach (TPATemplate.State s in gui.States)
             {
-                model.States.Add(new TPAState() { Id = s.Id.ToString(), Name = s.Name });
+                model.States.Add(new TPAModelState() { Id = s.Id.ToString(), Name = s.Name });
             }
 
-            TPANodeTransition nuevonodetransition;
-            TPANodeTransition nuevonodetransitionpm;
+            TPAModelNodeTransition nuevonodetransition;
+            TPAModelNodeTransition nuevonodetransitionpm;
 
             foreach (TPATemplate.NodeTransition nt in gui.NodeTransitions)
             {
-                nuevonodetransitionpm = new TPANodeTransition();
+                nuevonodetransitionpm = new TPAModelNodeTransition();
                 nuevonodetransitionpm.Id = nt.Id.ToString();
                 nuevonodetransitionpm.Expression = new string[] { nt.Expression };
                 nuevonodetransitionpm.SourceNodes = nt.SourceNodes.Select(ns => ns.ToString()).ToList();
@@ -59,7 +59,7 @@ namespace PMCode.models.tpa.TPA2
 
             foreach (TPATemplate.Transition t in gui.Transitions)
             {
-                model.Transitions.Add(new TPATransition()
+                model.Transitions.Add(new TPAModelTransition()
                 {
                     Id = t.Id.ToString(),
                     Source = t.Source.ToString(),

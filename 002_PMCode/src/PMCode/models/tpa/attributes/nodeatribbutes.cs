@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PMCode.log;
 using PMCode.utils.math;
-using Telvatia.Analysis;
 using System;
 using System.Collections.Generic;
 using System.Linq;

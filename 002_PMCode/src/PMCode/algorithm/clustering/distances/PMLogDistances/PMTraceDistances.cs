@@ -1,7 +1,5 @@
 using PMCode.algorithm.clustering.distances;
 using PMCode.algorithm.PALIA.core;
-using PMCode.models.pm;
-using PMCode.models.pm.PM;
 using PMCode.models.tpa;
 
 namespace PMCode.algorithm.clustering.distances.PMLogDistances

@@ -1,4 +1,4 @@
-using PMCode.algorithm.palia.Core;
+using PMCode.algorithm.PALIA.core;
 using PMCode.log;
 using PMCode.models.tpa;
 

@@ -1,18 +1,15 @@
 using Telvatia.Utils;
 using PMCode.algorithm.PALIA.core;
 using PMCode.models.tpa;
-using PMCode.models.tpa.Event;
 using PMCode.log;
-using PMCode.algorithm.palia.preprocessing.filters.homogeinization;
 using System.Collections.Generic;
 using System.Linq;
-using PMCode.models.tpa.TPATemplate;
+using static PMCode.models.tpa.TPATemplate;
 using PMCode.core.localizations;
 using PMCode.models.tpa.attributes;
 using System;
-using PMCode.models.tpa.expressions;
 
-namespace PMCode.algorithm.palia.Core.PMLog
+namespace PMCode.algorithm.PALIA.core
 {
     public class QuickArbolAceptor : ArbolAceptorParalelo
     {

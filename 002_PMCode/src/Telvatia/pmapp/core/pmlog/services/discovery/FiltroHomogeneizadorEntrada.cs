@@ -1,6 +1,5 @@
 using PMCode.filter.core;
 using PMCode.log;
-using PMCode.log.PMTraceLog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
