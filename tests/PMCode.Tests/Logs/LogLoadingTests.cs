@@ -159,6 +159,26 @@ namespace PMCode.Tests.Logs
         }
 
         [Fact]
+        public void SimulatedLogHoldsTracesWalkedThroughTheModel()
+        {
+            var model = new PMCode.algorithm.PALIA.core.PALIAPlusAlgorithm(true).InfiereiTPAModel(SampleLogs.Parallel());
+            var sim = new PMCode.core.logclases.SimulatedLog(model) { From = new DateTime(2021, 1, 1), SimulationTime = TimeSpan.FromHours(1), InstancesPeriodicity = TimeSpan.FromMinutes(20) };
+            sim.InitSimulation();
+            IPMLog log = sim;
+
+            Assert.Equal("par", log.CorpusId);
+            Assert.Equal(3, log.Count());
+            foreach (var t in log.IterateTraces())
+            {
+                var acts = t.Events.Select(e => e.ActivityName).ToList();
+                Assert.Equal(new[] { "@Start", "A" }, acts.Take(2));
+                Assert.Equal(new[] { "B", "C" }, acts.Skip(2).Take(2).OrderBy(a => a));
+                Assert.Equal(new[] { "D", "@End" }, acts.Skip(4));
+                Assert.Equal(t.Events[2].Start, t.Events[3].Start);
+            }
+        }
+
+        [Fact]
         public void TranslationsResourceIsFoundAtRunTime()
         {
             Assert.Equal("OK", Translations.Accept);

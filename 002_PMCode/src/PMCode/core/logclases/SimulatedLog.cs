@@ -46,18 +46,18 @@ namespace PMCode.core.logclases
         public SimulatedLog(iTPAModel model)
         {
             tpa = model;
-            this.log.CorpusId = model.Name;
+            this.CorpusId = model.Name;
         }
 
         public void InitSimulation()
         {
-            log.ClearTraces();
+            ClearTraces();
             // Cases start at From and then every InstancesPeriodicity, stopping before From +
             // SimulationTime. With the defaults, 30 days / 10 min = 4320 traces.
             // InstancesPeriodicity must be positive, or the loop never ends.
             for (var ct = From; ct < From.Add(SimulationTime); ct = ct.Add(InstancesPeriodicity))
             {
-                log.addTrace(SimulateTraceFromModel(tpa, ct));
+                addTrace(SimulateTraceFromModel(tpa, ct));
             }
         }
 
@@ -201,13 +201,13 @@ namespace PMCode.core.logclases
                     if (maxT > maxEndTime)
                         maxEndTime = maxT;
 
-                    var trans = tpat.getExclusiveTransitionsfromSourceNodes(CurrentTPANodes.Select(l => l.Id).ToList());
-                    var currentTran = SelectRndNodeTransition(trans);
-                    CurrentTPANodes = currentTran.getEndNodes(tpat);
-
 
                     trace.InsertByStartTime(nextEvent);
                 }
+                // The next nodes follow the transition taken from the whole current set.
+                var trans = tpat.getExclusiveTransitionsfromSourceNodes(CurrentTPANodes.Select(l => l.Id).ToList());
+                var currentTran = SelectRndNodeTransition(trans);
+                CurrentTPANodes = currentTran.getEndNodes(tpat);
                 time = maxEndTime;
             }
             var FinalNode = CurrentTPANodes.First();

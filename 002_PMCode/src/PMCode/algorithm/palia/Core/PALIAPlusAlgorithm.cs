@@ -223,6 +223,7 @@ namespace PMCode.algorithm.PALIA.core
     
             EscribeVerbosity(1, "Creating Model");
             res.Name = m.CorpusId;
+            i.CalculaStats();
             model.ConvertFromInferredTPA(new InferredTPA(res),m);
 
             // Coloured maps are computed only after conversion, since they are built from the
