@@ -179,6 +179,27 @@ namespace PMCode.Tests.Logs
         }
 
         [Fact]
+        public void TotalCloneCopiesEventsWhilePlainCloneLeavesThemOut()
+        {
+            var t = SampleLogs.Sequences("A B").IterateTraces().Single();
+            t["k"] = "v";
+            t.Events[0].Results.Add("r");
+
+            var deep = (PMTrace)t.Clone(true);
+            deep.Events[0].ActivityName = "Z";
+            deep.Events[0].Results.Add("s");
+            Assert.Equal("A,B", Acts(t));
+            Assert.Equal(new[] { "r" }, t.Events[0].Results);
+            Assert.Equal("Z,B", Acts(deep));
+            Assert.Equal("v", deep["k"]);
+
+            var plain = (PMTrace)t.Clone(false);
+            Assert.Empty(plain.Events);
+            Assert.Equal("v", plain["k"]);
+            Assert.Equal(t.SampleId, plain.SampleId);
+        }
+
+        [Fact]
         public void TranslationsResourceIsFoundAtRunTime()
         {
             Assert.Equal("OK", Translations.Accept);

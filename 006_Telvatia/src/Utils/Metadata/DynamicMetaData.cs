@@ -3,6 +3,7 @@
  * property of that name, and keeps any other key as a metadata entry in Properties.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -43,7 +44,8 @@ namespace Telvatia.Utils.Metadata
         }
 
         /// <summary>
-        /// Real properties and metadata in one dictionary; nested metadata objects become dictionaries.
+        /// Real properties and metadata in one dictionary, as a copy: nested metadata objects become
+        /// dictionaries, lists are copied (lists of metadata objects become lists of dictionaries).
         /// </summary>
         public Dictionary<string, object> ToDictionary()
         {
@@ -59,14 +61,8 @@ namespace Telvatia.Utils.Metadata
         {
             foreach (var kv in dict)
             {
-                object val = kv.Value;
-                var nested = val as IDictionary<string, object>;
-                if (nested != null)
-                {
-                    PropertyInfo pi = getRealProperty(kv.Key);
-                    val = ObjectFromDictionary(nested, pi != null ? pi.PropertyType : typeof(object));
-                }
-                this[kv.Key] = val;
+                PropertyInfo pi = getRealProperty(kv.Key);
+                this[kv.Key] = FromDictionaryValue(kv.Value, pi != null ? pi.PropertyType : typeof(object));
             }
         }
 
@@ -112,7 +108,45 @@ namespace Telvatia.Utils.Metadata
         private static object ToDictionaryValue(object val)
         {
             var md = val as DynamicMetaData;
-            return md != null ? md.ToDictionary() : val;
+            if (md != null)
+                return md.ToDictionary();
+            var list = val as IList;
+            if (list == null)
+                return val;
+            if (list.Cast<object>().Any(i => i is DynamicMetaData))
+                return list.Cast<object>().Select(ToDictionaryValue).ToList();
+            if (list is Array)
+                return ((Array)list).Clone();
+            var copy = (IList)Activator.CreateInstance(list.GetType());
+            foreach (var i in list)
+                copy.Add(i);
+            return copy;
+        }
+
+        /// <summary>
+        /// Rebuilds a value written by ToDictionary as the given type: dictionaries as objects, lists as typed lists.
+        /// </summary>
+        private object FromDictionaryValue(object val, Type type)
+        {
+            var nested = val as IDictionary<string, object>;
+            if (nested != null)
+                return ObjectFromDictionary(nested, type);
+            var items = val as List<object>;
+            if (items == null)
+                return val;
+            Type elem = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : typeof(object);
+            var converted = items.Select(i => FromDictionaryValue(i, elem)).ToList();
+            if (type.IsArray)
+            {
+                var arr = Array.CreateInstance(elem, converted.Count);
+                for (int i = 0; i < converted.Count; i++)
+                    arr.SetValue(converted[i], i);
+                return arr;
+            }
+            var res = (IList)Activator.CreateInstance(type.IsInterface || type == typeof(object) ? typeof(List<>).MakeGenericType(elem) : type);
+            foreach (var c in converted)
+                res.Add(c);
+            return res;
         }
 
         private static object ConvertValue(object value, Type type)

@@ -102,7 +102,7 @@ namespace PMCode.algorithm.clustering.distances
 
             ComparaNodos(or.getEndNodes(tpa), inf.getEndNodes(tpa), ref res);
 
-            ComparaTokens(or.Expression, or.Expression, ref res);
+            ComparaTokens(or.Expression, inf.Expression, ref res);
 
             return res;
         }
@@ -115,7 +115,7 @@ namespace PMCode.algorithm.clustering.distances
 
             ComparaNodos(or.getEndNodes(tpa_or), inf.getEndNodes(tpa_inf), ref res);
 
-            ComparaTokens(or.Expression, or.Expression, ref res);
+            ComparaTokens(or.Expression, inf.Expression, ref res);
 
             return res;
         }
