@@ -262,8 +262,8 @@ namespace PMCode.stats
             foreach (var t in _trace.Properties)
             {
                 // Values are grouped by their string form, so values of different types that print
-                // alike are counted together.
-                string val = t.Value.ToString();
+                // alike are counted together; a null value counts as "unk".
+                string val = t.Value?.ToString() ?? "unk";
                 if (!trstats.ContainsKey(t.Key))
                     trstats[t.Key] = new StatsTable() { name = t.Key };
                 if (!trstats[t.Key].rows.ContainsKey(val))
