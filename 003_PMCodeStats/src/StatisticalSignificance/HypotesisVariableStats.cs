@@ -2,6 +2,7 @@ using Accord.Statistics;
 using Accord.Statistics.Testing;
 using PMCode.log;
 using PMCode.models.tpa;
+using static PMCode.models.tpa.InferredTPA;
 using PMCode.view.tpa;
 using PMCode.view.tpa.render;
 using System;

@@ -1,8 +1,6 @@
 using PMCode.log;
-using PMCode.models.bpmn;
-using PMCode.models.interop;
 using PMCode.models.tpa;
-using PMCode.models.tpa.InferredTPA;
+using static PMCode.models.tpa.InferredTPA;
 using PMCode.view.tpa;
 using PMCode.view.tpa.render;
 using telvatia.pmapp.visual.enhancement.Variables;
@@ -19,7 +17,7 @@ namespace PMCode.Stats.StatisticalSignificance
         /// </summary>
         public TStudentColorRender() : base(null) {
             this.InferMaxValue = false;
-            this.normalizer.Normalization = VariableNormalizer.NormalizationType.NONE;
+            this.normalizer.Normalization = VariableNormalizer.NormalizationType.None;
             this.ObjectValueFunction = this;
         }
 

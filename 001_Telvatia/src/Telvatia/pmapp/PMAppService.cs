@@ -6,12 +6,10 @@ using PMCode.view.tpa;
 using Telvatia.Portable.Choreography;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
 using Telvatia.Portable.Choreography.Message;
-using Telvatia.Portable.Choreography.Services;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using Telvatia.Utils;
 using Telvatia.Windows.BasicServices.Choreography;
 using PMCode.models.tpa;
-using System.Windows.Controls;
 
 namespace telvatia.pmapp
 {

@@ -9,9 +9,7 @@ using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using System.Collections.Generic;
 using PMCode;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
-using Telvatia.Portable.Choreography.Pushstate;
 using Telvatia.Windows.Utils;
-using Telvatia.Utils.Serialization;
 using Telvatia.Windows.BasicServices.Choreography;
 
 namespace telvatia.pmapp

@@ -140,7 +140,7 @@ namespace PMCode.view.tpa
             {
                 filters += "|" + string.Join("|", savers.Select(sv => sv.Filter));
             }
-            var dlg = Telvatia.Utils.FileHelper.FullSaveFileDialogo(filters);
+            var dlg = Telvatia.Windows.Utils.FileHelper.FullSaveFileDialogo(filters);
             if (dlg != null)
             {
                 // Saving runs on a thread-pool task so the dialog closes at once; the message box

@@ -18,7 +18,6 @@ using System.Windows.Input;
 using System.Windows;
 using Telvatia.Utils.Geometry;
 using System.Windows.Media;
-using Telvatia.Utils.Bindings;
 using ValdeLio.Common.TPAControl.VisualElements;
 using ValdeLio.Common.TPAControl.MouseContexts;
 

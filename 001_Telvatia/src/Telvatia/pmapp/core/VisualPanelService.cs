@@ -13,7 +13,6 @@ using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
 using Telvatia.Windows.BasicServices.Choreography;
 using System.Windows;
-using Telvatia.Portable.Choreography.Search;
 using System.Windows.Markup;
 
 namespace telvatia.pmapp.core

@@ -2,8 +2,7 @@
  * Runs and displays discovery experiments. The runner is called through the experiment manager
  * with any queued experiment and handles only a DiscoveryExperiment. For each log in that
  * experiment, it builds a new TPA, infers a model into it with the PALIA Plus algorithm, and
- * stores the result back in the experiment. The viewer reads those stored TPAs and hands each one
- * to the ITPACollectionView service, if one is registered.
+ * stores the result back in the experiment (DiscoveryExperimentViewer shows them).
  */
 using PMCode.algorithm.PALIA.core;
 using PMCode.filter.core;
@@ -50,34 +49,6 @@ namespace telvatia.pmapp.experiments
         }
         [PublicMethod]
         public virtual string[] getExperimentTypes()
-        {
-            return new string[] { "DiscoveryExperiment" };
-        }
-    }
-
-    public class DiscoveryExperimentViewer : IPMCodeExperimentViewer
-    {
-
-        public void View(IPMCodeExperiment data)
-        {
-            var dis = data as DiscoveryExperiment;
-            if (dis != null)
-            {
-                var ITPAs = dis.IterateTPAs();
-                var p = new SingletonProxy<ITPACollectionView>(false);
-                if (ITPAs != null)
-                {
-                    foreach (var tpa in ITPAs)
-                    {
-                        // When no collection view service is found, Proxy is null and the TPAs are
-                        // skipped; otherwise each is shown under its template's name.
-                        p.Proxy?.ShowITPA(tpa.getTPATemplate().Name, tpa);
-                    }
-                }
-            }
-        }
-
-        public string[] getExperimentTypes()
         {
             return new string[] { "DiscoveryExperiment" };
         }

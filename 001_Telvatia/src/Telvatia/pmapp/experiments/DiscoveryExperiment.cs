@@ -11,13 +11,9 @@ using telvatia.pmapp.experiments;
 using System.Collections.Generic;
 using System.Linq;
 using PMCode;
-using Telvatia.Utils.BasicPortable;
-using Telvatia.Utils.Serialization;
 using PMCode.algorithm.PALIA.core;
-using PMCode.algorithm.PALIA.models.integration;
 using PMCode.view.tpa;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
-using Telvatia.Portable.Choreography.Pushstate;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using Telvatia.Utils;
 

@@ -14,15 +14,10 @@ using System.Linq;
 using Telvatia.Portable.Choreography;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
-using Telvatia.Portable.Choreography.Services;
 using Telvatia.Windows.BasicServices.Choreography;
 using System.Windows.Controls;
 using PMCode.algorithm.PALIA.core;
 using Telvatia.Utils;
-using Telvatia.Utils.BasicPortable;
-using Telvatia.Utils.Serialization;
-using PMCode.systemcore.graph;
-using Telvatia.Portable.Choreography.Pushstate;
 using Telvatia.Windows.Utils;
 
 namespace telvatia.pmapp.experiments

@@ -3,15 +3,10 @@
  */
 using PMCode.models;
 using PMCode.models.tpa;
-using PMCode.models.tpa.MetaData;
-using Telvatia.Utils.BasicPortable;
-using Telvatia.Utils.Serialization;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
-using Telvatia.Portable.Choreography.Pushstate;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using Telvatia.Windows.Utils;
 using PMCode;
-using Telvatia.Portable.Choreography.Services.ThreadServices;
 
 namespace telvatia.pmapp.experiments
 {

@@ -21,12 +21,9 @@ using telvatia.pmapp.core.pmlog.layouts;
 
 using telvatia.pmapp.services.discovery;
 
-using Telvatia.Portable.Choreography.Messages;
 
 
 
-using Telvatia.Portable.Choreography.Search;
-using telvatia.pmapp.services.visualizer.core;
 using System.Diagnostics;
 
 namespace telvatia.pmapp.layouts

@@ -1,15 +1,15 @@
 /*
  * Maps a value to a colour by scaling it into 0–1 between bounds and blending evenly spaced
- * colours at that fraction.
+ * colours at that fraction, and reads the colour of a solid brush.
  */
 using Telvatia.Utils.Geometry;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
-namespace ValdeLio.Common.Helpers
+namespace Telvatia.Utils
 {
-    class DrawingHelper
+    public class DrawingHelper
     {
         /// <summary>
         /// Clamps to 0–1; e.g. val 15, min 10, max 30 gives 5 / 20 = 0.25. When min equals max, the
@@ -34,6 +34,15 @@ namespace ValdeLio.Common.Helpers
             byte resG = (byte)(cDestino.G * percentaje + cOrigen.G * (1 - percentaje));
             byte resB = (byte)(cDestino.B * percentaje + cOrigen.B * (1 - percentaje));
             return new SolidColorBrush(Color.FromArgb(255,resR, resG, resB));
+        }
+
+        /// <summary>
+        /// The colour of a solid brush, such as the ones getPercentageGradient returns; transparent
+        /// for any other brush or none.
+        /// </summary>
+        public static System.Windows.Media.Color getMediaColor(System.Windows.Media.Brush b)
+        {
+            return (b as SolidColorBrush)?.Color ?? Colors.Transparent;
         }
 
         public static System.Windows.Media.Brush getPercentageGradient(double percentaje, params System.Windows.Media.Color[] c)

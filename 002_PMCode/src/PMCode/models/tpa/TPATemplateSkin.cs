@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Telvatia.Utils.ThreadSaver;
 
 namespace PMCode.models.tpa
 {
@@ -6,7 +7,7 @@ namespace PMCode.models.tpa
     /// Property wrapper over a TPATemplate; every property reads and writes straight through to
     /// data, so edits land on the wrapped template.
     /// </summary>
-    public class TPATemplateSkin
+    public class TPATemplateSkin : ITPAModelSkin
     {
         public TPATemplate data;
 

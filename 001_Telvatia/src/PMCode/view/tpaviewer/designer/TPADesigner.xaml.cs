@@ -8,7 +8,6 @@
  * TPAInstance of the current template through OnExecuteTPA.
  */
 using PMCode.models.tpa;
-using PMCode.utils.system;
 using PMCode.view.tpa;
 using Telvatia.Utils;
 using telvatia.choreography.tpa;

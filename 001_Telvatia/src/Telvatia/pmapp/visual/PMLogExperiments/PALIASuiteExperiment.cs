@@ -41,7 +41,7 @@ namespace telvatia.pmapp.visual.PMLogExperiments
         {
             SingletonProxy<ITPACollectionView> proxy = new SingletonProxy<ITPACollectionView>();
             DictionaryZip<TPATemplate> zip = new DictionaryZip<TPATemplate>(path, "TPAS");
-            zip.Serialization = DictionaryZip<TPATemplate>.SerializationMode.Protobuff;
+            zip.Serialization = DictionaryZip<TPATemplate>.SerializationType.Binary;
 
             foreach (TPATemplate t in zip.Values)
             {
@@ -54,7 +54,7 @@ namespace telvatia.pmapp.visual.PMLogExperiments
         public void SaveExperiment(string path)
         {
             DictionaryZip<TPATemplate> zip = new DictionaryZip<TPATemplate>(path, "TPAS");
-            zip.Serialization = DictionaryZip<TPATemplate>.SerializationMode.Protobuff;
+            zip.Serialization = DictionaryZip<TPATemplate>.SerializationType.Binary;
 
             foreach (var tpa in LoadfromPMApp())
             {

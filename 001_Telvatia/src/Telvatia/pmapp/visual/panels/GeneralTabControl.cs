@@ -10,15 +10,13 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Windows = System.Windows;
 using Telvatia.Portable.Choreography;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using System.Linq;
 using PMCode.view.tpa;
 using PMCode.models.tpa;
+using PMCode.models;
 using telvatia.pmapp.core;
-using telvatia.pmapp.core.dto;
-using telvatia.pmapp.core.services_definition;
 using Telvatia.Utils.Metadata;
 using ValdeLio.Common.TPAControl.MouseContexts;
 using ValdeLio.Common.TPAControl.VisualElements;
@@ -74,21 +72,21 @@ namespace telvatia.pmapp.visual.panels
         }
 
         [PublicMethod]
-        public Windows.UIElement getUIElementView(string id)
+        public System.Windows.UIElement getUIElementView(string id)
         {
-            Windows.UIElement res = null;
+            System.Windows.UIElement res = null;
             var tbi = getitemfromid(id);
 
             if (tbi != null)
             {
-                return tbi.Content as Windows.UIElement;
+                return tbi.Content as System.Windows.UIElement;
             }
 
             return res;
         }
 
         [PublicMethod]
-        public void setUIElementView(string id, Windows.UIElement el)
+        public void setUIElementView(string id, System.Windows.UIElement el)
         {
             ShowView(id, el);
         }
@@ -96,12 +94,12 @@ namespace telvatia.pmapp.visual.panels
         /// <summary>
         /// Hook for subclasses; the base ignores drops.
         /// </summary>
-        protected virtual void Dm_OnDrop(object sender, Windows.DragEventArgs e)
+        protected virtual void Dm_OnDrop(object sender, System.Windows.DragEventArgs e)
         {
         }
 
         [PublicMethod]
-        protected void ShowView(string id, Windows.UIElement view)
+        protected void ShowView(string id, System.Windows.UIElement view)
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -115,7 +113,7 @@ namespace telvatia.pmapp.visual.panels
             }));
         }
 
-        private void Ti_GotFocus(object sender, Windows.RoutedEventArgs e)
+        private void Ti_GotFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             TabItemGotFocusHandler(sender as PMTabItem, e);
         }
@@ -123,7 +121,7 @@ namespace telvatia.pmapp.visual.panels
         /// <summary>
         /// Hook for subclasses; the base does nothing on focus.
         /// </summary>
-        protected virtual void TabItemGotFocusHandler(PMTabItem sender, Windows.RoutedEventArgs e)
+        protected virtual void TabItemGotFocusHandler(PMTabItem sender, System.Windows.RoutedEventArgs e)
         {
 
         }
@@ -146,14 +144,14 @@ namespace telvatia.pmapp.visual.panels
         }
 
         [PublicMethod]
-        public Windows.UIElement getUIElementHeader(string id)
+        public System.Windows.UIElement getUIElementHeader(string id)
         {
-            Windows.UIElement res = null;
+            System.Windows.UIElement res = null;
             var tbi = getitemfromid(id);
 
             if (tbi != null)
             {
-                return tbi.Header as Windows.UIElement;
+                return tbi.Header as System.Windows.UIElement;
             }
 
             return res;
@@ -163,16 +161,16 @@ namespace telvatia.pmapp.visual.panels
         /// head is the tab id; the color is applied only when the header is a Control, otherwise
         /// nothing changes.
         /// </summary>
-        public void setHeaderColor(string head, Windows.Media.Color c)
+        public void setHeaderColor(string head, System.Windows.Media.Color c)
         {
             var header = getUIElementHeader(head);
 
             if(header != null)
             {
-                var hc = header as Windows.Controls.Control;
+                var hc = header as System.Windows.Controls.Control;
                 if(hc != null)
                 {
-                    hc.Background = new Windows.Media.SolidColorBrush(c);
+                    hc.Background = new System.Windows.Media.SolidColorBrush(c);
                 }
             }
         }
@@ -189,7 +187,7 @@ namespace telvatia.pmapp.visual.panels
             {
                 if (tcbase.SelectedItem != null)
                 {
-                    res = ((tcbase.SelectedItem as Windows.Controls.TabItem).Content as TPAViewer);
+                    res = ((tcbase.SelectedItem as System.Windows.Controls.TabItem).Content as TPAViewer);
                 }
             })).Wait();
             return res;
@@ -215,7 +213,7 @@ namespace telvatia.pmapp.visual.panels
             {
                 foreach (var item in tcbase.Items)
                 {
-                    TPAViewer viewer = (item as Windows.Controls.TabItem).Content as TPAViewer;
+                    TPAViewer viewer = (item as System.Windows.Controls.TabItem).Content as TPAViewer;
                     if (viewer != null)
                     {
                         res.Add(viewer);
@@ -249,7 +247,7 @@ namespace telvatia.pmapp.visual.panels
         /// SeleccionMantenida toggle. Like the other click handlers, it reports the engine of the
         /// selected tab rather than one taken from the sender.
         /// </summary>
-        private void Tve_OnTransitionRightClick(Transicion sender, Windows.Input.MouseButtonEventArgs args)
+        private void Tve_OnTransitionRightClick(Transicion sender, System.Windows.Input.MouseButtonEventArgs args)
         {
             foreach (var handler in proxy.getAllProxies<ITransitionSelectedEventHandler>())
             {
@@ -257,7 +255,7 @@ namespace telvatia.pmapp.visual.panels
             }
         }
 
-        private void Tve_OnStateRightClick(Estado sender, Windows.Input.MouseButtonEventArgs args)
+        private void Tve_OnStateRightClick(Estado sender, System.Windows.Input.MouseButtonEventArgs args)
         {
             foreach (var handler in proxy.getAllProxies<INodeSelectedEventHandler>())
             {
@@ -268,7 +266,7 @@ namespace telvatia.pmapp.visual.panels
         /// <summary>
         /// Tells every focus handler which engine is now selected, then runs the base hook.
         /// </summary>
-        protected override void TabItemGotFocusHandler(PMTabItem sender, Windows.RoutedEventArgs e)
+        protected override void TabItemGotFocusHandler(PMTabItem sender, System.Windows.RoutedEventArgs e)
         {
             foreach (var handler in proxy.getAllProxies<ITPAViewerFocused>())
             {
@@ -299,7 +297,7 @@ namespace telvatia.pmapp.visual.panels
         /// deselected and the handlers get null instead, which TracesView handles by going back to
         /// the full trace list.
         /// </summary>
-        private void Tve_OnTransitionClick(Transicion sender, Windows.Input.MouseButtonEventArgs args)
+        private void Tve_OnTransitionClick(Transicion sender, System.Windows.Input.MouseButtonEventArgs args)
         {
             if (!sender.SeleccionMantenida)
             {
@@ -318,7 +316,7 @@ namespace telvatia.pmapp.visual.panels
             }
         }
 
-        private void Tve_OnStateClick(Estado sender, Windows.Input.MouseButtonEventArgs args)
+        private void Tve_OnStateClick(Estado sender, System.Windows.Input.MouseButtonEventArgs args)
         {
             foreach (var handler in proxy.getAllProxies<INodeSelectedEventHandler>())
             {
@@ -331,7 +329,7 @@ namespace telvatia.pmapp.visual.panels
         /// whose stats are calculated before it is shown, and the tab id is the file name without
         /// extension, e.g. "model.wfi" opens as "model". A null or empty result opens nothing.
         /// </summary>
-        protected override void Dm_OnDrop(object sender, Windows.DragEventArgs e)
+        protected override void Dm_OnDrop(object sender, System.Windows.DragEventArgs e)
         {
             var files = Telvatia.Utils.DropHelper.CapturaFicherosporExtension(e.Data, ".wfi");
 

@@ -11,7 +11,6 @@ using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Input;
 using ValdeLio.Common.TPAControl.VisualElements;
-using Windows = System.Windows;
 
 namespace telvatia.pmapp.visual.panels
 {
@@ -19,7 +18,7 @@ namespace telvatia.pmapp.visual.panels
     public class PMAppTracesViewService : PMAppVisualService, IPMAppTraceView, ITransitionSelectedEventHandler, ITPAViewerFocused
     {
         TracesView vis = new TracesView();
-        public override Windows.UIElement getVisual()
+        public override System.Windows.UIElement getVisual()
         {
             return vis;
         }

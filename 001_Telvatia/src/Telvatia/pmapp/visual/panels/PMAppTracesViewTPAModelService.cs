@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using ValdeLio.Common.TPAControl.VisualElements;
-using Windows = System.Windows;
 
 namespace telvatia.pmapp.visual.panels
 {
@@ -24,7 +23,7 @@ namespace telvatia.pmapp.visual.panels
         /// </summary>
         public TracesOrderMethod OrderMethod { get => vis.OrderMethod; set => vis.OrderMethod = value; }
 
-        public override Windows.UIElement getVisual()
+        public override System.Windows.UIElement getVisual()
         {
             return vis;
         }

@@ -8,7 +8,8 @@
  */
 using PMCode.log;
 using PMCode.models.tpa;
-using telvatia.pmapp.core.dto;
+using PMCode.models;
+using PMCode.view.tpa;
 using Telvatia.Portable.Choreography;
 using System;
 using System.CodeDom.Compiler;
@@ -26,7 +27,7 @@ namespace telvatia.pmapp.visual.panels
         /// <summary>
         /// Looked up again from the current choreography environment each time it is read.
         /// </summary>
-        protected Telvatia.Windows.BasicServices.Choreography.ServicesProxy.ChoreographyServicesProxy proxy { get => ChoreographerEnvironment.ChoreographyEnvironment.getCurrentEnvironment<Telvatia.Windows.BasicServices.Choreography.StandardChoreographyEnvironment>().ServicesProxy; }
+        protected Telvatia.Windows.BasicServices.Choreography.ServicesProxy.ChoreographyServicesProxy proxy { get => Telvatia.Portable.Choreography.ChoreographerEnvironment.ChoreographyEnvironment.getCurrentEnvironment<Telvatia.Windows.BasicServices.Choreography.StandardChoreographyEnvironment>().ServicesProxy; }
         public TracesView()
         {
             InitializeComponent();

@@ -209,10 +209,10 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
         public override void Handle_CapturedMouseMove(object sender, System.Windows.Input.MouseEventArgs args)
         {
             System.Windows.UIElement e = sender as System.Windows.UIElement;
-            // Offsets are divided by ZoomScala to get canvas units: with eq 100, pointer Y 140 and
+            // Offsets are divided by ZoomScala to get canvas units: with gOy 100, pointer Y 140 and
             // ZoomScala 2, newTop is 20, which is then added to the element's current Top.
-            double newTop = (args.GetPosition(null).Y - eq)/TPAviewer.ZoomScala;
-            double newLeft = (args.GetPosition(null).X - er)/TPAviewer.ZoomScala;
+            double newTop = (args.GetPosition(null).Y - gOy)/TPAviewer.ZoomScala;
+            double newLeft = (args.GetPosition(null).X - gOx)/TPAviewer.ZoomScala;
 
             if (sender is VisualElements.Estado)
             {
@@ -222,7 +222,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
                                   (double)e.GetValue(System.Windows.Controls.Canvas.LeftProperty);
                
                     // Positions are clamped at 0, so a state cannot go past the top or left edge.
-                    // When a coordinate is clamped, eq or er is left as it was, so the next offset
+                    // When a coordinate is clamped, gOy or gOx is left as it was, so the next offset
                     // is still measured from the position recorded before the clamp.
                     if (t < 0)
                     {
@@ -230,7 +230,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
                     }
                     else
                     {
-                        eq = args.GetPosition(null).Y;
+                        gOy = args.GetPosition(null).Y;
                     }
                     if (l < 0)
                     {
@@ -238,7 +238,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
                     }
                     else
                     {
-                        er = args.GetPosition(null).X;
+                        gOx = args.GetPosition(null).X;
                     }
 
                     e.SetValue(System.Windows.Controls.Canvas.TopProperty, t);
@@ -264,9 +264,9 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
                        (double)t.Join.GetValue(System.Windows.Controls.Canvas.TopProperty);
                     double left = newLeft +
                         (double)t.Join.GetValue(System.Windows.Controls.Canvas.LeftProperty);
-                    // Unlike a state, the join is not clamped, and eq and er are always updated.
-                    eq = args.GetPosition(null).Y;
-                    er = args.GetPosition(null).X;
+                    // Unlike a state, the join is not clamped, and gOy and gOx are always updated.
+                    gOy = args.GetPosition(null).Y;
+                    gOx = args.GetPosition(null).X;
                     VisualElements.JoinTransicion j = t.Join;
                     MouseContexts.ContextoConexion.MueveJoin(j, t, top, left);
                 }

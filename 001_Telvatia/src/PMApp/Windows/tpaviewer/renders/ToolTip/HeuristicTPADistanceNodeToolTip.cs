@@ -2,7 +2,7 @@
  * Builds a node's tooltip text from four heuristic distance values read out of the node's metadata
  * through HeuristicTPADistanceSkin, one labelled value per line.
  */
-using PMCode.algorithm.clustering.distances.HeuristicTPADistance;
+using static PMCode.algorithm.clustering.distances.HeuristicTPADistance;
 using PMCode.models.tpa;
 using PMCode.viewers.tpaviewer.renders.handlers;
 

@@ -2,7 +2,7 @@
  * Builds the tooltip for a transition between nodes, showing the same four distance lines as the
  * node tooltip but read from the transition's own metadata through HeuristicTPADistanceSkin.
  */
-using PMCode.algorithm.clustering.distances.HeuristicTPADistance;
+using static PMCode.algorithm.clustering.distances.HeuristicTPADistance;
 using PMCode.models.tpa;
 using PMCode.viewers.tpaviewer.renders.handlers;
 

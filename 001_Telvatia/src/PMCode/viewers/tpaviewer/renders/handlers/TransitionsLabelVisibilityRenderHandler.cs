@@ -4,9 +4,7 @@
  * built.
  */
 using System.Collections.Generic;
-using PMCode.view.customs;
 using PMCode.view.tpa;
-using PMCode.view.tpa.canvas;
 using PMCode.view.tpa.render;
 
 namespace PMCode.viewers.tpaviewer.renders.handlers

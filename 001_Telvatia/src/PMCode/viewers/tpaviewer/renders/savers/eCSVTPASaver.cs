@@ -5,7 +5,6 @@
 using PMCode.log;
 using PMCode.log.factories;
 using PMCode.models;
-using PMCode.models.attributes;
 using PMCode.view.tpa;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,7 +10,6 @@ using PMCode.models;
 using telvatia.pmapp.visual.common.LoadingControl;
 using telvatia.pmapp.visual.panels;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
-using Telvatia.WPF.Choreography;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -8,7 +8,6 @@
  * once for the window and once for colouring.
  */
 using PMCode.algorithm.clustering.distances;
-using PMCode.metrics;
 using PMCode.models.tpa;
 using PMCode.view.tpa;
 using PMCode.view.tpa.render;

@@ -6,7 +6,6 @@
  * viewer list. The concrete classes set themselves as the value function and read a coloured map
  * from metadata or the execution heuristic.
  */
-using PMCode.metrics;
 using PMCode.models.tpa;
 using PMCode.view.tpa;
 using PMCode.view.tpa.render;

@@ -14,13 +14,11 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using Telvatia.Portable.Choreography.Pushstate;
 using Telvatia.Portable.Choreography;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
 using Telvatia.Utils;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
 using Telvatia.Windows.BasicServices.Choreography;
-using Telvatia.Utils.BasicPortable;
 
 namespace Telvatia.pmcode.view.ControlPrimitives.YearControl
 {

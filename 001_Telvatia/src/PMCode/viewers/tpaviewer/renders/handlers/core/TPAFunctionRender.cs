@@ -14,7 +14,6 @@ using Telvatia.Utils.Metadata;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PMCode.view.customs;
 using ValdeLio.Common.TPAControl.VisualElements;
 using PMCode.Models.Enhancement;
 using PMCode.core.localizations;

@@ -8,7 +8,6 @@ using PMCode.view.tpa;
 using PMCode.view.tpa.render;
 using Telvatia.Utils.Metadata;
 using System.Linq;
-using PMCode.view.customs;
 using ValdeLio.Common.TPAControl.VisualElements;
 using PMCode.Models.Enhancement;
 using PMCode.core.localizations;

@@ -7,7 +7,6 @@ using PMCode.models.tpa;
 using PMCode.view.tpa;
 using PMCode.view.tpa.render;
 using Telvatia.Utils.Metadata;
-using PMCode.view.customs;
 using ValdeLio.Common.TPAControl.VisualElements;
 using PMCode.Models.Enhancement;
 using PMCode.core.localizations;

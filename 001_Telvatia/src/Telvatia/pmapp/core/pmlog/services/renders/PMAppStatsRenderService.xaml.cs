@@ -20,6 +20,7 @@ using PMCode.view.tpa;
 using telvatia.pmapp.visual.common.Stats;
 using PMCode.log;
 using telvatia.pmapp.visual.enhancement;
+using PMLogStatsExtractor = telvatia.pmapp.visual.enhancement.PMLogStatsExtractor;
 using Telvatia.Utils;
 
 namespace telvatia.pmapp.core.pmlog.services.renders

@@ -5,6 +5,7 @@
  * produced by PMLogClustering.
  */
 using PMCode.algorithm.clustering.distances;
+using PMLogDistances = PMCode.algorithm.clustering.distances.PMLogDistances;
 using PMCode.filter.core;
 using PMCode.filter.pmlogfilters;
 using PMCode.log;
