@@ -26,8 +26,8 @@ namespace telvatia.pmapp.experiments
             get => this.get<StatusValues>(".Status");
             set
             {
-                StatusChanged();
                 this.set(".Status", value);
+                StatusChanged();
             }
         }
         public string LiteralStatus
@@ -35,8 +35,8 @@ namespace telvatia.pmapp.experiments
             get => this.get<string>(".LiteralStatus");
             set
             {
-                StatusChanged();
                 this.set(".LiteralStatus", value);
+                StatusChanged();
             }
         }
 
