@@ -21,13 +21,13 @@ namespace telvatia.pmapp.services.discovery
         protected override TPATemplate RunDiscovery(IPMLog log, bool silent)
         {
             var parallelFilter = new IsParallelPMLogFilter(false);
-            parallelFilter.ProcessLog(log, null);
+            parallelFilter.ProcessLog(log, null).ToList();
             // A parallel log is replaced by the first log the sequencialization filter produces
             // and then checked again; that second result decides the branch below.
             if (parallelFilter.Parallel == true)
             {
                 log = sqf.ProcessLog(log, null).FirstOrDefault();
-                parallelFilter.ProcessLog(log, null);
+                parallelFilter.ProcessLog(log, null).ToList();
             }
 
             var palia = new PALIALight(silent);
