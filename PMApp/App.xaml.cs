@@ -31,6 +31,7 @@ using telvatia.pmapp.services.factories;
 using telvatia.pmapp.services.utils;
 using telvatia.pmapp.visual.Layout;
 using telvatia.pmapp.visual.panels;
+using telvatia.pmapp.visual.PMLogExperiments;
 using Telvatia.Portable.Choreography.ChoreographerEnvironment;
 using Telvatia.Windows.BasicServices.Choreography;
 using Telvatia.Windows.BasicServices.Choreography.GUI;
@@ -41,6 +42,7 @@ namespace PMApp
 {
     public partial class App : Application
     {
+        private const string ModelsFilter = "Models (*.zip)|*.zip";
         private PaliaSuitePMAppLayout2 layout;
         private PMAppChoreographer pmapp;
 
@@ -79,6 +81,18 @@ namespace PMApp
                 foreach (var log in FilteredLogs())
                     exp.AddLog(log);
                 experiments.StartExperiment(exp);
+            });
+            AddAction("Save models", () =>
+            {
+                var file = Telvatia.Windows.Utils.FileHelper.SaveFileDialogo(ModelsFilter);
+                if (file != null)
+                    new PALIASuiteExperiment().SaveExperiment(file);
+            });
+            AddAction("Open models", () =>
+            {
+                var file = Telvatia.Windows.Utils.FileHelper.OpenFileDialogo(ModelsFilter);
+                if (file != null)
+                    new PALIASuiteExperiment().ShowExperimentfromFile(file);
             });
             AddAction("Hide start/end", () => layout.ApplyRender(new HideStartEndRenderHandler()));
             AddAction("Show labels", () => layout.ApplyRender(new TransitionsLabelVisibilityRenderHandler(true)));

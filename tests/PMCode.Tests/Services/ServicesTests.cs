@@ -100,17 +100,20 @@ namespace PMCode.Tests.Services
         }
 
         [Fact]
-        public void ExperimentWithoutRunnerEndsInError()
+        public void ExperimentWithoutRunnerOrRefusedByItEndsInError()
         {
             var manager = new PMAppExperimentManager { TimeGranularity = 50 };
             using var env = StartDeclared(("Experiments", manager));
-            var exp = new MemoryExperimentData { ExperimentType = "Unknown" };
+            var unknown = new MemoryExperimentData { ExperimentType = "Unknown" };
+            var refused = new MemoryExperimentData { ExperimentType = DiscoveryExperiment.DiscoveryExperimentType };
 
-            manager.StartExperiment(exp);
-            for (int i = 0; i < 200 && exp.Status != StatusValues.Error; i++) Thread.Sleep(50);
+            manager.StartExperiment(unknown);
+            manager.StartExperiment(refused);
+            for (int i = 0; i < 200 && (unknown.Status != StatusValues.Error || refused.Status != StatusValues.Error); i++) Thread.Sleep(50);
 
-            Assert.Equal(StatusValues.Error, exp.Status);
-            Assert.Equal("Compatible Experiment Runner not Found!", exp.LiteralStatus);
+            Assert.Equal(StatusValues.Error, unknown.Status);
+            Assert.Equal("Compatible Experiment Runner not Found!", unknown.LiteralStatus);
+            Assert.Equal(StatusValues.Error, refused.Status);
         }
     }
 }

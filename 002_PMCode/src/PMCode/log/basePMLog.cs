@@ -6,6 +6,7 @@ namespace PMCode.log
     /// <summary>
     /// Base implementantion of IPMLog interface and serves as parent for all logs.
     /// </summary>
+    [System.Serializable]
     public abstract class basePMLog : IPMLog
     {
         /// <summary>

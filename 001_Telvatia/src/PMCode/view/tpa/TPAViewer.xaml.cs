@@ -44,7 +44,9 @@ namespace PMCode.view.tpa
             new PMApp.Windows.tpaviewer.renders.savers.JSONTPASaver(),
             new BasicStatsWriter(),
             new BasicNodeDurationsStatsWriter(),
-            new BasicTraceStatsWriter()
+            new BasicTraceStatsWriter(),
+            new BasicZipFileLogSaver(),
+            new ZipFileLogSaver()
         };
         public TPAViewer()
         {
@@ -156,7 +158,11 @@ namespace PMCode.view.tpa
                     {
                         // FilterIndex is 1-based: index 2 maps to savers[0] (CSV), and index 3
                         // maps to savers[1] (JSON).
-                        savers[dlg.FilterIndex - 2].TrySave(file, new PMCode.models.iTPAModel[] { tve.getITPAModel() });
+                        if (!savers[dlg.FilterIndex - 2].TrySave(file, new PMCode.models.iTPAModel[] { tve.getITPAModel() }))
+                        {
+                            MessageBox.Show(string.Format("File {0} Not Saved", dlg.FileName));
+                            return;
+                        }
                     }
                     MessageBox.Show(string.Format("File {0} Saved", dlg.FileName));
                 });

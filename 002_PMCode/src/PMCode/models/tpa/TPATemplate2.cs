@@ -5,6 +5,7 @@ using Telvatia.Utils.Geometry;
 
 namespace PMCode.models.tpa
 {
+    [Serializable]
     public class TPATemplate2 : TPATemplate
     {
         /* Indice de apoyo para la busqueda de nodos por id*/

@@ -3,7 +3,7 @@
  * name. SaveExperiment pulls models lazily from LoadfromPMApp, which builds one InferredTPA per
  * viewer of the shared ITPACollectionView on the application dispatcher, and stores each
  * template's data in the zip. ShowExperimentfromFile reads the same archive and asks the
- * collection view to display each template. Both use the "TPAS" entry and protobuf serialization,
+ * collection view to display each template. Both use the "TPAS" entry and binary serialization,
  * which must match for a saved file to reopen.
  */
 using PMCode.models.tpa;

@@ -340,6 +340,13 @@ namespace telvatia.pmapp.visual.panels
                 ShowTPA(System.IO.Path.GetFileNameWithoutExtension(files[0]), itpa.data);
             }
 
+            // Models saved in a zip storage open with their stored executions.
+            foreach (var zip in Telvatia.Utils.DropHelper.CapturaFicherosporExtension(e.Data, ".tpa.zip") ?? new string[0])
+            {
+                foreach (var tpa in new PMCode.viewers.tpaviewer.renders.savers.BasicZipFileLogSaver().Open(zip))
+                    ShowITPA(tpa.Name, tpa);
+            }
+
             base.Dm_OnDrop(sender, e);
         }
 

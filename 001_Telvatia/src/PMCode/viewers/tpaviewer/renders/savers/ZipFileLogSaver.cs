@@ -63,11 +63,11 @@ namespace PMCode.viewers.tpaviewer.renders.savers
                 var inferred = new InferredTPA(t);
                 statsDicZip[tCoded.Name] = inferred.stats;
 
-                // A model without a PMLog still gets an empty log entry, stored under its own
-                // name.
+                // The log is stored under the model name, which Open looks it up by; a model
+                // without a PMLog still gets an empty log entry.
                 if (tCoded.getAssociatedLog() is PMLog log)
                 {
-                    logsDicZip[log.CorpusId] = log;
+                    logsDicZip[tCoded.Name] = log;
                 } else
                 {
                     logsDicZip[tCoded.Name] = new PMLog();
