@@ -18,6 +18,9 @@ using PMCode.Stats.StatisticalSignificance;
 using PMCode.viewers.tpaviewer.renders.handlers;
 using PMCode.viewers.tpaviewer.renders.handlers.core;
 using PMCode.view.tpa.render;
+using PMCode.view.tpaviewer.designer;
+using telvatia.choreography.tpa.TPAEngine;
+using telvatia.pmcode.viewers.tpaviewer.designer.TPAControl.Forms;
 using telvatia.pmapp;
 using telvatia.pmapp.core.pmlog.layouts;
 using telvatia.pmapp.core.pmlog.services.renders;
@@ -113,6 +116,15 @@ namespace PMApp
                 if (selected != null)
                     VariableMetadataHelper.Test(selected);
             });
+
+            // The model designer: node names are edited in a NodeConfig window, and executed
+            // models run on the TPA orchestrator.
+            var designer = new TPADesigner();
+            var orchestrator = new TPAOrchestrator();
+            pmapp.AddPMAppService("TPAOrchestrator", orchestrator);
+            designer.OnNodeEdition += n => new NodeConfig(designer.tve, n).Show();
+            designer.OnExecuteTPA += orchestrator.Execute;
+            console.AddUserControl("Designer", designer);
 
             console.AddUserControl("PMApp", (UserControl)pmapp.getVisual());
             WindowGraphicService.ExecuteOnWindow(console, "PMApp");
