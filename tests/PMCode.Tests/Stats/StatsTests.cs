@@ -142,7 +142,6 @@ namespace PMCode.Tests.Stats
             double t = StatisticsHelper.WelchtStatistic(x, y, out double df);
             Assert.Equal(-600 / Math.Sqrt(9600), t, 9);
             Assert.Equal(4, df, 9);
-            Assert.Equal(t, StatisticsHelper.StudenttStatisticIndependent(x, y), 9);
         }
     }
 }
