@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using PMApp.Windows;
@@ -17,7 +16,6 @@ using PMCode.services.discovery;
 using PMCode.Stats.StatisticalSignificance;
 using PMCode.viewers.tpaviewer.renders.handlers;
 using PMCode.viewers.tpaviewer.renders.handlers.core;
-using PMCode.view.tpa.render;
 using PMCode.view.tpaviewer.designer;
 using telvatia.choreography.tpa.TPAEngine;
 using telvatia.pmcode.viewers.tpaviewer.designer.TPAControl.Forms;
