@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -94,10 +95,12 @@ namespace Telvatia.Utils.Metadata
             return pi.GetValue(this);
         }
 
+        private static readonly ConcurrentDictionary<Type, PropertyInfo[]> RealProperties = new ConcurrentDictionary<Type, PropertyInfo[]>();
+
         private IEnumerable<PropertyInfo> getRealProperties()
         {
-            return GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(pi => pi.DeclaringType != typeof(DynamicMetaData) && pi.CanRead && pi.GetIndexParameters().Length == 0);
+            return RealProperties.GetOrAdd(GetType(), t => t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(pi => pi.DeclaringType != typeof(DynamicMetaData) && pi.CanRead && pi.GetIndexParameters().Length == 0).ToArray());
         }
 
         private PropertyInfo getRealProperty(string name)

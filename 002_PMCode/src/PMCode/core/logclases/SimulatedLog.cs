@@ -16,7 +16,6 @@ namespace PMCode.core.logclases
             get;
             set;
         }
-        public PMLog log = new PMLog();
         public TimeSpan InstancesPeriodicity
         {
             get;
