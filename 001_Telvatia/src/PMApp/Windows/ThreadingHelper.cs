@@ -14,6 +14,7 @@ namespace PMApp.Windows
         public static void DoEvents()
         {
             DispatcherFrame frame = new DispatcherFrame();
+            // A callback posted behind the pending work ends the nested loop.
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
                 new DispatcherOperationCallback(f => { ((DispatcherFrame)f).Continue = false; return null; }), frame);
             Dispatcher.PushFrame(frame);

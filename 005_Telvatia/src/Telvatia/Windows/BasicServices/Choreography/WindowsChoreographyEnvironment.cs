@@ -261,14 +261,7 @@ namespace Telvatia.Windows.BasicServices.Choreography
 
         public override void DoEvents()
         {
-            DispatcherFrame frame = new DispatcherFrame();
-
-            // Post a callback on the dispatcher that will exit the nested message loop
-            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
-                new DispatcherOperationCallback(ExitFrame), frame);
-
-            // Do a push
-            Dispatcher.PushFrame(frame);
+            PMApp.Windows.ThreadingHelper.DoEvents();
         }
         
 
