@@ -63,19 +63,21 @@ namespace PMApp
             pmapp.AddPMAppService("Statistics", new PMAppStatsRenderService());
             pmapp.AddPMAppService("HeatMap", new PMLogHeatMapRenderService());
             pmapp.AddPMAppService("Maps", new ITPAMapRenderService());
-            pmapp.AddPMAppService("TracesList", new PMAppTracesViewService());
             pmapp.AddPMAppService("Traces", new PMAppTracesViewTPAModelService());
             pmapp.AddPMAppService("Loading", new LoadingPanelControlService());
             var experiments = new PMAppExperimentManager();
             experiments.OnExperimentDone += new DiscoveryExperimentViewer().View;
             pmapp.AddPMAppService("Experiments", experiments);
-            UserControlServicio.AddService("Models", new TPAViewTabControl());
+            // The model tabs fill the layout's main area instead of a console tab of their own.
+            var models = new TPAViewTabControl();
+            UserControlServicio.AddService("Models", models, false);
+            layout.gVisual.Children.Add(models.getVisual());
             UserControlServicio.AddService("Log", new LogViewService());
 
-            AddAction("Discover", () => layout.StartDiscoveryPALIAProcess(false));
-            AddAction("Discover (parallel)", () => layout.StartDiscoveryPALIAProcess(true));
-            AddAction("Discover (PALIA Light)", () => ShowTemplates(DiscoveryService(typeof(PMAppPALIALightService))?.RunDiscovery(FilteredLogs())));
-            AddAction("Discover (PALIA Plus service)", () => ShowTemplates(DiscoveryService(typeof(PMAppPaliaPlusDiscoveryService))?.RunDiscovery(FilteredLogs())));
+            AddAction("Discover", () => layout.StartDiscoveryPALIAProcess(false), true);
+            AddAction("Discover (parallel)", () => layout.StartDiscoveryPALIAProcess(true), true);
+            AddAction("Discover (PALIA Light)", () => ShowTemplates(DiscoveryService(typeof(PMAppPALIALightService))?.RunDiscovery(FilteredLogs())), true);
+            AddAction("Discover (PALIA Plus service)", () => ShowTemplates(DiscoveryService(typeof(PMAppPaliaPlusDiscoveryService))?.RunDiscovery(FilteredLogs())), true);
             AddAction("Discovery experiment", () =>
             {
                 var exp = new DiscoveryExperiment { ExperimentName = "Discovery " + DateTime.Now };
@@ -129,13 +131,17 @@ namespace PMApp
         }
 
         /// <summary>
-        /// Each layout button runs its action as a choreography action service.
+        /// Each layout button runs its action as a choreography action service; a background one
+        /// runs on a task while the shared loading panel shows.
         /// </summary>
-        private void AddAction(string name, Action act)
+        private void AddAction(string name, Action act, bool background = false)
         {
             var srv = new ActionService(name, act);
             pmapp.AddPMAppService(new string(name.Where(char.IsLetterOrDigit).ToArray()), srv);
-            layout.AddActionButton(srv.Name, srv.Run);
+            if (background)
+                layout.AddBackgroundActionButton(srv.Name, srv.Run);
+            else
+                layout.AddActionButton(srv.Name, srv.Run);
         }
 
         /// <summary>

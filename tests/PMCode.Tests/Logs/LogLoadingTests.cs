@@ -38,6 +38,18 @@ namespace PMCode.Tests.Logs
         }
 
         [Fact]
+        public void McsSavedWithATrailingLineBreakKeepsItsLastColumn()
+        {
+            using var tmp = new TempFolder();
+            string csv = tmp.File("log.csv", "caso;act;ini;fin\n1;A;2020-01-01 09:00:00;2020-01-01 09:10:00\n");
+            tmp.File("log.mcs", "ID;ACTIVITY;START;END\r\n");
+
+            var e = new PALIASuiteCSVFactory(csv).getTracebyId("1").Events.Single();
+
+            Assert.Equal(new DateTime(2020, 1, 1, 9, 10, 0), e.End);
+        }
+
+        [Fact]
         public void CsvWithFewerLabelsThanColumnsThrows()
         {
             using var tmp = new TempFolder();

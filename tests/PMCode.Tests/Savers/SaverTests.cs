@@ -126,5 +126,29 @@ namespace PMCode.Tests.Savers
             Assert.Equal(3, back.getAssociatedLog().Count());
             Assert.Equal("M", back.getAssociatedLog().getTracebyId("c2")["sex"]);
         }
+
+        [Fact]
+        public void ModelOfACsvLogReopensFromTheZipStoragesAndFromJson()
+        {
+            using var tmp = new TempFolder();
+            string csv = tmp.File("log.csv", "caso;act;ini;fin\n" +
+                "1;A;2020-01-01 09:00:00;2020-01-01 09:10:00\n1;B;2020-01-01 09:20:00;2020-01-01 09:30:00\n" +
+                "2;A;2020-01-02 09:00:00;2020-01-02 09:10:00\n2;C;2020-01-02 09:20:00;2020-01-02 09:30:00\n");
+            tmp.File("log.mcs", "ID;ACTIVITY;START;END");
+            var m = new PALIAPlusAlgorithm(true).InfiereiTPAModel(new PALIASuiteCSVFactory(csv));
+            m.Name = "csv";
+            var arcs = Arcs(m.getTPATemplate());
+            string basic = tmp.File("basic.tpa.zip"), zip = tmp.File("zip.tpa.zip"), json = tmp.File("m.json.tpa");
+
+            Assert.True(new BasicZipFileLogSaver().TrySave(basic, new[] { m }));
+            Assert.True(new ZipFileLogSaver().TrySave(zip, new[] { m }));
+            Assert.True(new JSONTPASaver().TrySave(json, new[] { m }));
+
+            Assert.Equal(arcs, Arcs(new BasicZipFileLogSaver().Open(basic).Single().getTPATemplate()));
+            var fromZip = new ZipFileLogSaver().Open(zip).Single();
+            Assert.Equal(arcs, Arcs(fromZip.getTPATemplate()));
+            Assert.Equal(2, fromZip.getAssociatedLog().Count());
+            Assert.Equal(arcs, Arcs(TPATemplate.FromJson(File.ReadAllText(json))));
+        }
     }
 }

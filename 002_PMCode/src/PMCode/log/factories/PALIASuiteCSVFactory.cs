@@ -6,6 +6,7 @@ using System.Linq;
 
 namespace PMCode.log.factories
 {
+    [Serializable]
     public class PALIASuiteCSVFactory : PMLog
     {
         public const string PATIENTID = "ID";
@@ -14,6 +15,11 @@ namespace PMCode.log.factories
         public const string START = "START";
         public const string END = "END";
         public const string RESULTS = "RESULTS";
+
+        /// <summary>
+        /// An empty log, for deserializers: a saved model's metadata reads its log back through it.
+        /// </summary>
+        public PALIASuiteCSVFactory() { }
 
         /// <summary>
         /// Without an explicit headers file, a sibling file with the same name and the .mcs
@@ -35,7 +41,7 @@ namespace PMCode.log.factories
             // load csv
             Telvatia.Utils.CSVIterator i = new Telvatia.Utils.CSVIterator();
             //load metadata
-            string[] labels = File.ReadAllText(headers).Split(';');
+            string[] labels = File.ReadAllText(headers).TrimEnd('\r', '\n').Split(';');
 
             foreach (Dictionary<string,string> val in i.IterateTypedFile(logfile))
             {

@@ -110,6 +110,7 @@ namespace telvatia.pmapp.core.pmlog.layouts
                     var dec = new telvatia.pmapp.visual.common.EnablerDecorator();
                     dec.Content = vis;
                     dec.DataContext = uc;
+                    dec.NameBox = name;
                     this.spFilters.Children.Add(dec);
                     // A separator follows every filter, the last one included, unlike the
                     // statistics and enhancement panels.

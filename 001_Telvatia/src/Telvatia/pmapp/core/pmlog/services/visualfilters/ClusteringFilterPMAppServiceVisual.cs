@@ -20,6 +20,10 @@ namespace telvatia.pmapp.core.pmlog.services.visualfilters
         public ClusteringFilter(ClusteringFilterPMAppService _srv)
         {
             InitializeComponent();
+            // Starting values, PMLogClustering's own: traces closer than 0.2 share a group, and any
+            // group of 1% of the log is kept. Written in the culture that Double.Parse reads back.
+            tbDistance.Text = 0.2.ToString();
+            tbMinDensity.Text = 0.01.ToString();
             srv = _srv;
             // srv is assigned before Refresh, whose queued action reads srv.InstalledDistances.
             Refresh();
