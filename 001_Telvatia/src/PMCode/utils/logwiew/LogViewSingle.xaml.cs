@@ -114,6 +114,8 @@ namespace PMCode.utils.logwiew {
         }
         private void AddLabeltoGeneral(MessageLabel tl) {
             log.Items.Insert(0, tl);
+            if (log.Items.Count > maxlines)
+                log.Items.RemoveAt(maxlines);
         }
         private void AddGeneralMessage(TraceTaskMessage msg) {
             Dispatcher.BeginInvoke(new Action(() => {
