@@ -146,9 +146,9 @@ namespace PMCode.utils.logwiew
                         last.Text = msg.Message;
 
                 }
-                if (log.Items.Count > maxlines)
+                while (log.Items.Count > maxlines)
                 {
-                    // Removes the entry at index maxlines, just past the limit.
+                    // Removes entries at index maxlines, just past the limit, until within it.
                     log.Items.RemoveAt(maxlines);
                 }
                 log.SelectedIndex = -1;
