@@ -770,7 +770,7 @@ namespace PMCode.view.tpa
             // The old zoom is saved before the reset and reapplied after the rebuild only when
             // preserveZoom is set.
             double oldzoom=ZoomScala;
-            ZoomScala = 1;
+            ApplyZoomScala(1);
             
             Inicializar();
             if(preserveZoom) ApplyZoomScala(oldzoom);
