@@ -109,7 +109,7 @@ namespace PMCode.view.tpa.render
             // enumerating it at the same time.
             foreach (var p in res.ToArray())
             {
-                res[p.Key] = ((p.Value - Min) - 0) / (Max - Min);
+                res[p.Key] = Max == Min ? 0 : ((p.Value - Min) - 0) / (Max - Min);
             }
             return res;
         }
@@ -124,7 +124,7 @@ namespace PMCode.view.tpa.render
                 Min = res.Values.Min();
             foreach (var p in res.ToArray())
             {
-                res[p.Key] = ((p.Value - Min) - 0) / (Max - Min);
+                res[p.Key] = Max == Min ? 0 : ((p.Value - Min) - 0) / (Max - Min);
             }
             return res;
         }
