@@ -57,9 +57,8 @@ namespace PMCode.viewers.tpaviewer {
             lname.Background = new SolidColorBrush() { Color = cmed };
             TabItem tpaitem = new TabItem() { Content = tpaview, Header = lname };
             Items.Add(tpaitem);
-            // A name already shown makes Dictionary.Add throw ArgumentException, and by then the
-            // tab has already been added.
-            tpaviews.Add(name, tpaview);
+            // A name already shown is mapped to the newest viewer.
+            tpaviews[name] = tpaview;
 
         }
 
