@@ -112,8 +112,14 @@ namespace telvatia.pmapp.core.pmlog.layouts
                 var ts = Task.Factory.StartNew(() =>
                 {
                     this.Enable();
-                    act();
-                    this.Disable();
+                    try
+                    {
+                        act();
+                    }
+                    finally
+                    {
+                        this.Disable();
+                    }
 
                 }); 
             };
