@@ -193,13 +193,30 @@ namespace telvatia.pmapp.core.pmlog.layouts
         /// </summary>
         public void AddBackgroundActionButton(string id, Action act ,string? imagePath = null)
         {
+            if (imagePath != null && imagePath.Length > 0 && !imagePath.StartsWith("pack:"))
+            {
+                string relPath = imagePath[0] == '/' ? imagePath.Substring(1) : imagePath;
+                imagePath = $"pack://application:,,,/{Assembly.GetCallingAssembly().GetName().Name}" +
+                    $";component/{relPath}";
+            }
+
             Action a2 = () =>
             {
                 var ts = Task.Factory.StartNew(() =>
                 {
                     this.Enable();
-                    act();
-                    this.Disable();
+                    try
+                    {
+                        act();
+                    }
+                    catch (Exception ex)
+                    {
+                        Telvatia.Utils.TraceTask.Write(this, ex.Message, 0, System.Diagnostics.TraceEventType.Error);
+                    }
+                    finally
+                    {
+                        this.Disable();
+                    }
 
                 }); 
             };
@@ -216,8 +233,18 @@ namespace telvatia.pmapp.core.pmlog.layouts
                 var ts = Task.Factory.StartNew(() =>
                 {
                     this.Enable();
-                    act();
-                    this.Disable();
+                    try
+                    {
+                        act();
+                    }
+                    catch (Exception ex)
+                    {
+                        Telvatia.Utils.TraceTask.Write(this, ex.Message, 0, System.Diagnostics.TraceEventType.Error);
+                    }
+                    finally
+                    {
+                        this.Disable();
+                    }
 
                 });
             };
