@@ -130,6 +130,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
             // reads are marshalled.
             foreach (TPAViewer v in views)
             {
+                if (v == null) continue;
                 NCRender.Render(v.tve);
             }
         }
@@ -171,6 +172,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
             );
             foreach (TPAViewer v in views)
             {
+                if (v == null) continue;
                 TCRender.Render(v.tve);
             }
         }
