@@ -91,6 +91,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
         private void RenderNodes(IEnumerable<TPAViewer> views)
         {
             TPANodeColorRender NCRender = getCurrentRenderNode();
+            if (NCRender == null) return;
             Dispatcher.Invoke(
             () =>
             {
@@ -102,6 +103,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
             // Each view is coloured on the calling thread with the same bounds.
             foreach (TPAViewer v in views)
             {
+                if (v == null) continue;
                 NCRender.Render(v.tve);
             }
         }
@@ -111,7 +113,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
 
         private TPATransitionColorRender getCurrentRenderTransition()
         {
-            if (PMLogHeatMapRenderService.InstalledNodeFunctions.Count == 0) return null;
+            if (PMLogHeatMapRenderService.InstalledTransitionFunctions == null || PMLogHeatMapRenderService.InstalledTransitionFunctions.Count == 0) return null;
 
             string distindex = null;
             Dispatcher.Invoke(
@@ -133,6 +135,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
         private void RenderTransitions(IEnumerable<TPAViewer> views)
         {
             TPATransitionColorRender TCRender = getCurrentRenderTransition();
+            if (TCRender == null) return;
             Dispatcher.Invoke(
             () =>
             {
@@ -142,6 +145,7 @@ namespace telvatia.pmapp.core.pmlog.services.renders
             );
             foreach (TPAViewer v in views)
             {
+                if (v == null) continue;
                 TCRender.Render(v.tve);
             }
         }
