@@ -74,7 +74,11 @@ namespace telvatia.pmapp.services.Experiments.ExperimentManager
 
         protected virtual void Ttl_OnTraceTaskEvent(TraceTaskMessage msg)
         {
-            var exp = this.experiments.Where(e => e.ExperimentId == msg.TaskName).FirstOrDefault();
+            IPMCodeExperiment exp;
+            lock (this.experiments)
+            {
+                exp = this.experiments.Where(e => e.ExperimentId == msg.TaskName).FirstOrDefault();
+            }
             if (exp != null)
             {
                 exp.LiteralStatus = msg.Message;
@@ -135,6 +139,13 @@ namespace telvatia.pmapp.services.Experiments.ExperimentManager
         {
             base.Stop();
             eventTimer.Enabled = false;
+            if (ttl != null)
+            {
+                ttl.OnTraceTaskEvent -= Ttl_OnTraceTaskEvent;
+                Trace.Listeners.Remove(ttl);
+                TraceTask.TraceTaskSource.Listeners.Remove(ttl);
+                ttl = null;
+            }
         }
         protected virtual void ProcessPreRun(IPMCodeExperiment exp) { }
 
@@ -166,7 +177,16 @@ namespace telvatia.pmapp.services.Experiments.ExperimentManager
                     WriteLogMessage($"Running Experiment {exp.ExperimentName} of type {exp.ExperimentType}");
                     // runner.Run blocks this pool task until the experiment finishes. A false
                     // result marks the experiment Error without raising OnExperimentDone.
-                    var val = runner.Run(exp);
+                    bool val;
+                    try
+                    {
+                        val = runner.Run(exp);
+                    }
+                    catch (Exception ex)
+                    {
+                        WriteLogMessage($"ERROR: Experiment {exp.ExperimentName} of type {exp.ExperimentType} failed: {ex.Message}");
+                        val = false;
+                    }
                     if (val)
                     {
                         WriteLogMessage($"Experiment {exp.ExperimentName} of type {exp.ExperimentType} Done");
