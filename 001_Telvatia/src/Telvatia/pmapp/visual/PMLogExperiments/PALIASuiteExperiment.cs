@@ -25,7 +25,10 @@ namespace telvatia.pmapp.visual.PMLogExperiments
             Dictionary<string, InferredTPA> res = new Dictionary<string, InferredTPA>();
 
             SingletonProxy<ITPACollectionView> proxy = new SingletonProxy<ITPACollectionView>();
-            foreach (TPAViewer v in proxy.Proxy?.getViews())
+            var views = proxy.Proxy?.getViews();
+            if (views == null)
+                yield break;
+            foreach (TPAViewer v in views)
             {
                 InferredTPA res_i = null;
                 // Invoke is synchronous, so res_i is already built when it is yielded on the next
