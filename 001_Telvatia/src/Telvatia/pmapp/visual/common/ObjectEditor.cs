@@ -16,6 +16,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media.Media3D;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace telvatia.pmapp.visual.common
 {
@@ -63,7 +64,24 @@ namespace telvatia.pmapp.visual.common
 
         private UIElement createStringArrayEditor(PropertyInfo pi, object obj)
         {
-            return CreateBindingTextBox(obj, pi.Name,true, 30);
+            var tb = new TextBox { AcceptsReturn = true, MinWidth = 30 };
+            tb.SetBinding(TextBox.TextProperty, new Binding(pi.Name) { Source = obj, Converter = new StringArrayConverter() });
+            return tb;
+        }
+
+        private class StringArrayConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                var lines = value as string[];
+                return lines == null ? string.Empty : string.Join(Environment.NewLine, lines);
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                var text = value as string;
+                return text == null ? null : text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+            }
         }
 
         private UIElement createEnumValueEditor(PropertyInfo pi, object obj)
@@ -74,6 +92,12 @@ namespace telvatia.pmapp.visual.common
 
         private UIElement createDefaultValueEditor(PropertyInfo pi, object obj)
         {
+            if (pi.GetSetMethod() == null)
+            {
+                var tb = new TextBox { IsReadOnly = true, MinWidth = 30 };
+                tb.SetBinding(TextBox.TextProperty, new Binding(pi.Name) { Source = obj, Mode = BindingMode.OneWay });
+                return tb;
+            }
             return CreateBindingTextBox(obj, pi.Name);
         }
       
