@@ -61,6 +61,7 @@ namespace telvatia.pmapp.visual.common
 
         private void Slider_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= Slider_Loaded;
             if(!ContinuousEventFiringMode)
             {
                 #region non continuous event firing
