@@ -46,7 +46,7 @@ namespace telvatia.pmapp.visual.enhancement.Variables
                     Min = vs.AggregatedValue * SatLow;
                     break;
                 case NormalizationType.MintoMax:
-                    Max = vs.MaxValue * SatHigh;
+                    Max = (vs.MaxValue - vs.MinValue) * SatHigh + vs.MinValue;
                     // MintoMax example: for values from 2 to 12 with SatLow 0.1 and SatHigh 1, Min
                     // = 10 * 0.1 + 2 = 3 and Max = 12.
                     Min = (vs.MaxValue - vs.MinValue) * SatLow + vs.MinValue;
