@@ -335,16 +335,31 @@ namespace telvatia.pmapp.visual.panels
 
             if (files != null && files.Length > 0)
             {
-                var itpa = Telvatia.Portable.Utils.Serialization.ObjectSerializer.FromJson<InferredTPA>(System.IO.File.ReadAllText(files[0]));
-                itpa.CalculaStats();
-                ShowTPA(System.IO.Path.GetFileNameWithoutExtension(files[0]), itpa.data);
+                try
+                {
+                    var itpa = Telvatia.Portable.Utils.Serialization.ObjectSerializer.FromJson<InferredTPA>(System.IO.File.ReadAllText(files[0]));
+                    if (itpa != null && itpa.data != null)
+                    {
+                        itpa.CalculaStats();
+                        ShowTPA(System.IO.Path.GetFileNameWithoutExtension(files[0]), itpa.data);
+                    }
+                }
+                catch (Exception)
+                {
+                }
             }
 
             // Models saved in a zip storage open with their stored executions.
             foreach (var zip in Telvatia.Utils.DropHelper.CapturaFicherosporExtension(e.Data, ".tpa.zip") ?? new string[0])
             {
-                foreach (var tpa in new PMCode.viewers.tpaviewer.renders.savers.BasicZipFileLogSaver().Open(zip))
-                    ShowITPA(tpa.Name, tpa);
+                try
+                {
+                    foreach (var tpa in new PMCode.viewers.tpaviewer.renders.savers.BasicZipFileLogSaver().Open(zip))
+                        ShowITPA(tpa.Name, tpa);
+                }
+                catch (Exception)
+                {
+                }
             }
 
             base.Dm_OnDrop(sender, e);
