@@ -204,12 +204,11 @@ namespace telvatia.pmapp.visual.panels
                     // whereas the alphabetical case puts "10" before "9". Every SampleId must
                     // parse as an int here, or int.Parse throws.
                     source = itpa.getTransitionsExecutions(tmplTransition.Id)
-                                    .Select(ex => int.Parse(ex.SampleId))
+                                    .Select(ex => ex.SampleId)
                                     .Distinct()
-                                    .OrderBy(t => t)
+                                    .OrderBy(t => int.Parse(t))
                                     .Skip(this.NumberOfSamplesInPage * (this.ActualPage - 1))
                                     .Take(this.NumberOfSamplesInPage)
-                                    .Select(n => n.ToString())
                                     .ToList();
                     break;
             }
@@ -246,9 +245,10 @@ namespace telvatia.pmapp.visual.panels
 
                         if (itpa != null )
                         {
-                            if (this.LastVisualizedModel == null || this.LastVisualizedModel.Name != itpa.Name)
+                            if (this.LastVisualizedModel == null || this.LastVisualizedModel.Name != itpa.Name || this.LastTransition != null)
                             {
                                 this.LastVisualizedModel = itpa;
+                                this.LastTransition = null;
                                 this.InitializePagination();
                                 ListiTraces(itpa);
                             }
@@ -304,11 +304,10 @@ namespace telvatia.pmapp.visual.panels
 
                             case TracesOrderMethod.Numerically:
                                 source = log.IterateTraces()
-                                            .Select(ex => int.Parse(ex.SampleId))
-                                            .OrderBy(t => t)
+                                            .Select(ex => ex.SampleId)
+                                            .OrderBy(t => int.Parse(t))
                                             .Skip(this.NumberOfSamplesInPage * (this.ActualPage - 1))
                                             .Take(this.NumberOfSamplesInPage)
-                                            .Select(n => n.ToString())
                                             .ToList();
                                 break;
                         }
