@@ -68,6 +68,7 @@ namespace Telvatia.pmcode.view.ControlPrimitives.YearControl
         {
             // This list is what getDayView searches, in month order.
             meses = new List<MonthView>();
+            this.Children.Clear();
             this.Columns = columnsNumber;
             // Starts at the first of the start month and adds a month while still before the end,
             // e.g. 15 Mar to 10 Jun gives Mar, Apr, May and Jun, but an end of 1 Jun stops after
