@@ -61,6 +61,9 @@ namespace ValdeLio.Common.TPAControl.Helpers
             ContextMenu cm = new ContextMenu();
             foreach (ContextMenuItem m in items)
             {
+                ItemsControl owner = m.Parent as ItemsControl;
+                if (owner != null)
+                    owner.Items.Remove(m);
                 cm.Items.Add(m);
             }
             return cm;
