@@ -148,6 +148,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
                                 System.Windows.Point pdestino = args.GetPosition(this.TPAviewer.cvbase);
                                 ContextoConexion.CrearNuevasConexiones(TPAviewer, c, new Punto(pdestino.X,pdestino.Y));
                             }
+                            Accion = AccionContexto.Nulo;
                             break;
                         }
                 }
