@@ -29,7 +29,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
         private enum AccionContexto { MovimientoCanvas, Movimiento, Conexion, Nulo };
         /// <summary>
         /// Written by captured moves and read on release to decide whether a connection was drawn;
-        /// nothing here clears it between drags.
+        /// each press clears it before a new drag.
         /// </summary>
         private AccionContexto Accion = AccionContexto.Nulo;
 
@@ -181,6 +181,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
             mouseVerticalPosition = args.GetPosition(null).Y;
             mouseHorizontalPosition = args.GetPosition(null).X;
 
+            Accion = AccionContexto.Nulo;
             isMouseCaptured = true;
             item.CaptureMouse();
 
