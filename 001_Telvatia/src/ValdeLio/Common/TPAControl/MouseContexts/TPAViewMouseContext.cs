@@ -164,7 +164,7 @@ namespace ValdeLio.Common.TPAControl.MouseContexts
                 MouseContexts.ContextoMovimentoEstado.IniciaMovimiento(sender as VisualElements.Estado);
             if (sender is VisualElements.Transicion)
             {
-                MouseContexts.ContextoConexion.IniciaMovimientoJoin(sender as VisualElements.JoinTransicion);
+                MouseContexts.ContextoConexion.IniciaMovimientoJoin((sender as VisualElements.Transicion).Join);
             }
         }
 
