@@ -137,6 +137,11 @@ namespace PMCode.Tests.Logs
             new TraceDataExtractor { idField = "id", TraceDataField = new MetadataField("age", "Age") }
                 .Extract(new Dictionary<string, string> { { "id", "n" }, { "age", "5" } }, log);
             Assert.Equal("5", log.getTracebyId("n")["Age"]);
+
+            // Through the rows overload, which first checks the required columns.
+            new TraceDataExtractor { idField = "id", TraceDataField = new MetadataField("age", "Age") }
+                .Extract(new[] { new Dictionary<string, string> { { "id", "m" }, { "age", "6" } } }, log);
+            Assert.Equal("6", log.getTracebyId("m")["Age"]);
         }
 
         [Fact]

@@ -144,7 +144,9 @@ namespace PMApp.datarodeo
                 if ( (from a in p.CustomAttributes where a.AttributeType == typeof(RequiredAttribute) select a).Count()>0)
                 {
                     var val = ObjectReflection2.getProperty(this, p.Name);
-                    if (val != null)
+                    if (val is MetadataField mf)
+                        o.Add(mf.Field);
+                    else if (val != null)
                         o.Add(val.ToString());
                     
                 }
@@ -229,7 +231,7 @@ namespace PMApp.datarodeo
                 if (endField != "")
                 {
                     DateTime? r2 = getTime(line, endField, endFieldFormat);
-                    if (r2.HasValue)
+                    if (r2.HasValue && r2.Value.Subtract(defaultsep) > r.Start)
                     {
                         // The end column is shortened by defaultsep, e.g. 10:00:00.000 becomes
                         // 09:59:59.999, so it does not touch a next event starting at that
