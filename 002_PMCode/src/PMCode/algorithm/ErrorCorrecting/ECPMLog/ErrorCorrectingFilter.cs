@@ -68,7 +68,13 @@ namespace PMCode.algorithm.ErrorCorrecting.ECPMLog
             Stopwatch sw = Stopwatch.StartNew();
             // Reuses a stored correction only if it was accepted and ReCorrect is off; rejected or
             // missing entries are searched again.
-            if (ReCorrect || CorrectionMap == null || !CorrectionMap.ContainsKey(t.SampleId) || CorrectionMap[t.SampleId].Accepted == false)
+            PMLogErrorCorrectingSequence cached = null;
+            bool found = false;
+            if (!ReCorrect && CorrectionMap != null)
+            {
+                lock (CorrectionMap) { found = CorrectionMap.TryGetValue(t.SampleId, out cached); }
+            }
+            if (ReCorrect || CorrectionMap == null || !found || cached.Accepted == false)
             {
                 double maxpenalization = StagePenalization;
                 PMLogErrorCorrectingSequence corrected = null;
@@ -112,7 +118,7 @@ namespace PMCode.algorithm.ErrorCorrecting.ECPMLog
             }
             else
             {
-                var corrected = CorrectionMap[t.SampleId];
+                var corrected = cached;
                 return corrected;
             }
             return null;
