@@ -51,9 +51,8 @@ namespace PMCode.algorithm.ErrorCorrecting.ECPMLog
                 Listap.Add(TPATemplate.FromJson<TPATemplate>(System.IO.File.ReadAllText(paf)));
             }
             patrones = Listap.ToArray();
-            // This constructor does not build n-grams, so no middle insertions are proposed unless
-            // Init is called.
-            CalculaPosiblessiguientes();
+            // Builds the successor sets and the n-grams, as the other constructors do.
+            Init();
         }
 
         HashSet<string> posiblesinicios = new HashSet<string>();
