@@ -152,7 +152,7 @@ namespace PMCode.algorithm.clustering.distances
                 var sum = d0 + d1;
                 Sumatory.Value = sum;
 
-                var lprc = (double)dist / sum;
+                var lprc = Math.Abs(dist) / sum;
                 LocalPercentualDistance.Value = lprc;
             }
 
