@@ -72,6 +72,7 @@ namespace PMCode.Tests.Filters
             double ev = 100 + 5.0 / (24 * 60);
             Assert.Equal(1 / (4 * ev + 1), d.CalculateDistance(t[0], t[2]), 9);
             Assert.Equal(0, new PMTraceLevenshteinDistance { TopologicalDistance = true }.CalculateDistance(t[0], t[2]));
+            Assert.Equal(1, d.CalculateDistance(new PMTrace { SampleId = "empty" }, t[1]));
         }
 
         [Fact]

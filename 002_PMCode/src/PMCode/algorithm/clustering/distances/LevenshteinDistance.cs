@@ -20,12 +20,12 @@ namespace PMCode.algorithm.clustering.distances
             var d = new double[n + 1, m + 1];
 
 
-            // An empty side returns the raw count of the other list, not a normalised value.
+            // Two empty lists score 0; one empty side against a non-empty one scores the maximum, 1.
             if (m == 0)
-                return n;
+                return n == 0 ? 0 : 1;
 
             if (n == 0)
-                return m;
+                return 1;
 
             double acum = 0;
             // First column holds the cumulative cost of deleting e0's prefix; the assignment runs
