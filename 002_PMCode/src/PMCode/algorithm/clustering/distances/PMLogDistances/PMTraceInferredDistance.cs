@@ -64,6 +64,8 @@ namespace PMCode.algorithm.clustering.distances.PMLogDistances
         {
             // The lock covers the check and the build, so two threads cannot infer the same sample
             // at once; model inference runs while the lock is held.
+            InferredTPA tpa;
+            InferredTPA tpb;
             lock (SampleCache)
             {
                 if (!SampleCache.ContainsKey(pms0.SampleId))
@@ -74,12 +76,11 @@ namespace PMCode.algorithm.clustering.distances.PMLogDistances
                 {
                     this.CreateSampleCache(pms1);
                 }
-            }
 
-            // Reads happen outside the lock; this relies on entries never being removed once
-            // added.
-            InferredTPA tpa = SampleCache[pms0.SampleId];
-            InferredTPA tpb = SampleCache[pms1.SampleId];
+                // Reads happen inside the lock so they never overlap a concurrent insert.
+                tpa = SampleCache[pms0.SampleId];
+                tpb = SampleCache[pms1.SampleId];
+            }
 
             return this.distance.CalculateDistance(tpa, tpb);
         }
