@@ -153,8 +153,8 @@ namespace PMCode.algorithm.PALIA.core
         }
 
         /// <summary>
-        /// Compares the sizes, then checks that each node in n0 has a name match in n1. The check
-        /// does not pair nodes one to one, so {A,A} matches {A,B}.
+        /// Compares the sizes, then pairs each node in n0 one to one with a distinct name match in
+        /// n1, so {A,A} does not match {A,B}.
         /// </summary>
         public bool NodosCompatibles(List<TPATemplate.Node> n0, List<TPATemplate.Node> n1)
         {
@@ -162,10 +162,13 @@ namespace PMCode.algorithm.PALIA.core
                 return false;
             else
             {
+                List<TPATemplate.Node> resto = new List<TPATemplate.Node>(n1);
                 foreach (TPATemplate.Node n in n0)
                 {
-                    if (ExisteNodoCompatible(n, n1) == null)
+                    TPATemplate.Node m = ExisteNodoCompatible(n, resto);
+                    if (m == null)
                         return false;
+                    resto.Remove(m);
                 }
                 return true;
             }
@@ -238,6 +241,13 @@ namespace PMCode.algorithm.PALIA.core
             else
             {
                 alternativa = true;
+                nodos = new List<TPATemplate.Node>();
+                foreach (TPATemplate.Node n in nodosaract)
+                {
+                    res.Nodes.Add(n);
+                    nodos.Add(n);
+                    inRes.PMLogNodesExecutions.Add(n.Id, inAAP.PMLogNodesExecutions[n.Id]);
+                }
             }
 
 
