@@ -442,7 +442,7 @@ namespace PMCode.algorithm.PALIA.core
                 {
                     foreach (TPATemplate.NodeTransition tin in n0.getInTransitions(sc, false))
                     {
-                        if (!tin.EndNodes.Contains(n1.Id))
+                        if (tin.Id != T.Id && !tin.EndNodes.Contains(n1.Id))
                             tin.EndNodes.Add(n1.Id);
                     }
                 }
