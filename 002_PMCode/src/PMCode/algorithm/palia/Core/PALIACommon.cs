@@ -148,12 +148,12 @@ namespace PMCode.algorithm.PALIA.core
         }
 
         /// <summary>
-        /// With AceptaEquivalente false, the Ids must be equal. The node checks that follow then
+        /// With AceptaEquivalente false, the Ids must differ. The node checks that follow then
         /// only accept same-name nodes with different ids.
         /// </summary>
         public static bool TransicionCompatible(TPATemplate.NodeTransition t0, TPATemplate.NodeTransition t1, TPATemplate tpa, bool AceptaEquivalente)
         {
-            if ((!AceptaEquivalente) && (t0.Id != t1.Id))
+            if ((!AceptaEquivalente) && (t0.Id == t1.Id))
                 return false;
 
             if (!(t0.Expression.Equals(t1.Expression)))
