@@ -38,10 +38,10 @@ namespace PMCode.algorithm.PALIA.core
                     // Si una actividad acaba indefinida se le asigna la fecha y hora actual para crear @end.
                     // obtenemos la actividad con fecha más lejana.
                     foreach (PMEvent ev in d.Events) {
-                        // An open-ended event (End equal to DateTime.MaxValue) is closed here at
-                        // the current time. This writes into the trace itself, so the change
-                        // outlives this method.
-                        if (ev.End == DateTime.MaxValue) ev.End = DateTime.Now; // si una actividad no ha terminado, le ponemos la hora actual.
+                        // An open-ended event (End equal to DateTime.MaxValue or not set) is
+                        // closed here at the current time. This writes into the trace itself, so
+                        // the change outlives this method.
+                        if (ev.End == DateTime.MaxValue || ev.End == null) ev.End = DateTime.Now; // si una actividad no ha terminado, le ponemos la hora actual.
                         if (emax < ev.End) emax = ev.End.Value;
                     }
                     // @End starts one second after the latest End of any event, not the last one
