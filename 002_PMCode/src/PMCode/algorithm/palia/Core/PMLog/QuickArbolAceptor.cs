@@ -199,6 +199,13 @@ namespace PMCode.algorithm.PALIA.core
         //si nodos iniciales no son compatibles
         //error
         empieza = true;
+        iactActual = new List<Node>();
+        foreach (Node n in jactActual)
+        {
+          res.Nodes.Add(n);
+          iactActual.Add(n);
+          res2.PMLogNodesExecutions.Add(n.Id, taux.PMLogNodesExecutions[n.Id]);
+        }
       }
 
       //     miramos todas las transiciones posibles de  iactActual
@@ -334,13 +341,16 @@ namespace PMCode.algorithm.PALIA.core
     /// </summary>
     public bool NodosCompatibles(List<Node> n0, List<Node> n1)
     {
-      // Each node needs only some node in the other list with an equal name. Duplicates are not
-      // paired one to one, so [A, A] matches [A, B] when only the first list is checked.
+      // Each node is paired one to one with a distinct node of equal name in the other list, so
+      // [A, A] does not match [A, B].
       if (n0.Count != n1.Count) return false;
 
+      List<Node> resto = new List<Node>(n1);
       foreach (Node n in n0)
       {
-        if (ExisteNodoCompatible(n, n1) == null) return false; 
+        Node m = ExisteNodoCompatible(n, resto);
+        if (m == null) return false; 
+        resto.Remove(m);
       }
       return true;
     }
