@@ -43,12 +43,12 @@ namespace PMCode.core.algorithm.palia.ipalia
         }
 
         /// <summary>
-        /// The transition ends at the earliest End of the end events, not their Start.
+        /// The transition ends at the earliest Start of the end events.
         /// </summary>
         public virtual DateTime? getEnd()
         {
             if (To != default) return To;
-            else if (EndEvent != null) return EndEvent.Select(o => o.End).Min();
+            else if (EndEvent != null) return EndEvent.Select(o => (DateTime?)o.Start).Min();
 
             return null;
         }
