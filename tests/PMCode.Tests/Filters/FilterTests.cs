@@ -153,6 +153,11 @@ namespace PMCode.Tests.Filters
             var months = new SplitbyPeriodFilter().ProcessLog(log, null).ToList();
             Assert.Equal(new[] { "L-2020/01", "L-2020/02" }, months.Select(l => l.CorpusId).OrderBy(s => s));
             Assert.Equal(new[] { "L-2020" }, new SplitbyPeriodFilter(SplitbyPeriodFilter.Period.Yearly).ProcessLog(log, null).Select(l => l.CorpusId));
+
+            // 1 January 2021 lies before the first full week of 2021, in the last week of 2020.
+            var newYear = new PMLog { CorpusId = "L" };
+            newYear.InsertEventByStartTime(new PMEvent { SampleId = "c", ActivityName = "X", Start = new DateTime(2021, 1, 1), End = new DateTime(2021, 1, 1) });
+            Assert.Equal("L-2020/52", new SplitbyPeriodFilter(SplitbyPeriodFilter.Period.Weekly).ProcessLog(newYear, null).Single().CorpusId);
         }
 
         [Fact]

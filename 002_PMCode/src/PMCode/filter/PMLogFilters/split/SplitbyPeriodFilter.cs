@@ -42,9 +42,10 @@ namespace PMCode.filter.pmlogfilters.split
                         {
                             // The week number depends on the current culture's calendar. Early
                             // January days before the first full week return the previous year's
-                            // last week but keep the new year, e.g. "2021/53".
+                            // last week and are paired with the previous year.
                             var week=System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(start, System.Globalization.CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
-                            part = start.Year.ToString()+"/"+week.ToString("00");
+                            var year = (start.Month == 1 && week >= 52) ? start.Year - 1 : start.Year;
+                            part = year.ToString()+"/"+week.ToString("00");
                             break;
                         }
                     // The default branch covers Monthly and any undefined enum value.
