@@ -251,9 +251,9 @@ namespace PMCode.layout
             //longitud de la arista
             double longArista = tpa.Posiciones[na.Id].X - tpa.Posiciones[n.Id].X;
             double alturaArista = tpa.Posiciones[na.Id].Y - tpa.Posiciones[n.Id].Y;
-            // When two nodes share a position this distance is 0, and the divisions below give
-            // NaN; NaN passes the clamps unchanged.
             var dij1 = Math.Sqrt(Math.Pow(longArista, 2) + Math.Pow(alturaArista, 2));
+            if (dij1 == 0)
+                return new Punto(0, 0);
 
             // Example: at d=600 the spring force is 2*ln 2, about 1.39, directed toward the
             // neighbour.
@@ -288,6 +288,8 @@ namespace PMCode.layout
 
 
             var dij2 = Math.Sqrt(Math.Pow(longArista, 2) + Math.Pow(alturaArista, 2));
+            if (dij2 == 0)
+                return new Punto(0, 0);
 
             // Example: at d=100 the repulsion is -3000/10000 = -0.3, directed away from the other
             // node.
