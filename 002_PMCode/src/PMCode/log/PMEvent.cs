@@ -26,7 +26,7 @@ namespace PMCode.log
 
         public TimeSpan getDuration()
         {
-            return End.Value - Start;
+            return End.HasValue ? End.Value - Start : TimeSpan.Zero;
         }
     }
 }
