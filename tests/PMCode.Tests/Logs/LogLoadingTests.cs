@@ -70,6 +70,7 @@ namespace PMCode.Tests.Logs
             e2["cost"] = "12";
             log.InsertEventByStartTime(e2);
             log.InsertEventByStartTime(new PMEvent { SampleId = "c1", ActivityName = "Triage", Start = new DateTime(2021, 5, 1, 9, 0, 0), End = new DateTime(2021, 5, 1, 9, 1, 0) });
+            log.InsertEventByStartTime(new PMEvent { SampleId = "c2", ActivityName = "Lab", Start = new DateTime(2021, 5, 1, 9, 0, 0, 250), End = new DateTime(2021, 5, 1, 9, 0, 0, 750) });
             string file = tmp.File("log.ecsv");
 
             new EventCSVLog().IPMLogtoCSV(log, file);
@@ -81,6 +82,7 @@ namespace PMCode.Tests.Logs
             Assert.Equal(new DateTime(2021, 5, 1, 10, 5, 0), bt.Events[1].End);
             Assert.Equal("F", bt["sex"]);
             Assert.DoesNotContain("ActivityName", bt.Events[1].Properties.Keys);
+            Assert.Equal(new DateTime(2021, 5, 1, 9, 0, 0, 750), back.getTracebyId("c2").Events.Single().End);
         }
 
         [Fact]

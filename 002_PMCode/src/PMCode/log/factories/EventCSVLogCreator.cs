@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Class to save .csv file from /to Events
@@ -38,16 +39,16 @@ namespace PMCode.log.factories
 
         public void AppendActivityEvent(string id, DateTime start, DateTime end, string code, string value)
         {
-            // Dates use the current culture format, so the file reads back correctly only where
-            // DateTime.TryParse uses a compatible culture.
-            string[] a = {id,start.ToString(), end.ToString(), code, value};
+            // Dates use an invariant sortable format with fractional seconds, so the file reads back
+            // correctly with DateTime.TryParse.
+            string[] a = {id,start.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture), end.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture), code, value};
 
             File.AppendAllLines(csvfile, new string[] { string.Join(Separator, a) });
         }
 
         public void AppendActivityEvent(string id, DateTime start, string code, string value)
         {
-            string[] a = { id, start.ToString(), "", code, value };
+            string[] a = { id, start.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture), "", code, value };
 
             File.AppendAllLines(csvfile, new string[] { string.Join(Separator, a) });
         }
