@@ -876,6 +876,7 @@ namespace PMCode.models.tpa
                                 Name = e.Name + "_a_" + sc.Name,
                                 AssociatedTransition = lnt[i].Id
                             };
+                            wf.Transitions.Add(oe);
                         }
                     }
                 }
