@@ -168,9 +168,8 @@ namespace PMCode.models.tpa
                 }
                 if (target != null && (Posiciones.ContainsKey(n.Id)) && (tpa.Posiciones.ContainsKey(target.Id)))
                 {
-                    // Assigns the same Punto instance as the other template, so later moving one
-                    // also moves the other.
-                    Posiciones[n.Id] = tpa.Posiciones[target.Id];
+                    // Copies the other template's coordinates into a new Punto instance.
+                    Posiciones[n.Id] = new Punto(tpa.Posiciones[target.Id].X, tpa.Posiciones[target.Id].Y);
                 }
             }
         }
