@@ -89,8 +89,8 @@ namespace PMCode.models.tpa.attributes
             {
 
             }
-            durationMinimunExecution = minduration;
-            durationMaximunExecution = maxduration;
+            durationMinimunExecution = durationlist.Count > 0 ? minduration : 0;
+            durationMaximunExecution = durationlist.Count > 0 ? maxduration : 0;
         }
     }
 
