@@ -141,15 +141,15 @@ namespace PMCode.Stats.StatisticalSignificance
                         try
                         {
 
-                            var normalTest1 = new KolmogorovSmirnovTest(samples1, new Accord.Statistics.Distributions.Univariate.NormalDistribution());
-                            var normalTest2 = new KolmogorovSmirnovTest(samples2, new Accord.Statistics.Distributions.Univariate.NormalDistribution());
+                            var normalTest1 = new KolmogorovSmirnovTest(samples1, new Accord.Statistics.Distributions.Univariate.NormalDistribution(Measures.Mean(samples1), Measures.StandardDeviation(samples1, true)));
+                            var normalTest2 = new KolmogorovSmirnovTest(samples2, new Accord.Statistics.Distributions.Univariate.NormalDistribution(Measures.Mean(samples2), Measures.StandardDeviation(samples2, true)));
 
 
                             // Welch t-test by default. It is replaced by Mann-Whitney only when
                             // the reference has more than 50 samples and at least one
-                            // Kolmogorov-Smirnov test is not significant.
+                            // Kolmogorov-Smirnov test is significant.
                             double pValue = TTest(samples1, samples2);
-                            if (samples1.Length > 50 && (!normalTest1.Significant || !normalTest2.Significant)) {
+                            if (samples1.Length > 50 && (normalTest1.Significant || normalTest2.Significant)) {
                                 //             H0: Distribution is normal
                                 //             p < 0.05 -> Reject H0 Distribution dont'n follow normal distribution
                                 //             p >= 0.05 -> We can assure distribution follow normal distribution
