@@ -255,7 +255,7 @@ namespace Telvatia.Portable.Choreography
         }
         public virtual void Notify(XFIPAMSG msg)
         {
-            if (msg.receiver.StartsWith(Id))
+            if (msg.receiver.StartsWith(Id) && msg.receiver.Length > Id.Length)
             {
                 string Sid = msg.receiver.Substring(Id.Length + 1);
                 if (Subscriptions.ContainsKey(Sid))
