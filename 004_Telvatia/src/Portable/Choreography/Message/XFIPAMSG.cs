@@ -144,7 +144,8 @@ namespace Telvatia.Portable.Choreography.Message
 		public object Clone()
 		{
 			XFIPAMSG clon = this.MemberwiseClone() as XFIPAMSG;
-			clon.Contenido = Contenido.Clone() as SOAPMSG;
+			clon.Contenido = Contenido != null ? Contenido.Clone() as SOAPMSG : null;
+			clon.MetaData = MetaData != null ? new Dictionary<string, string>(MetaData) : null;
 			return clon;
 		}
 
