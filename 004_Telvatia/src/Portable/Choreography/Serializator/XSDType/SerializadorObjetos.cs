@@ -102,7 +102,7 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType
 		public object getDefaultObject(string xsdname)
 		{
 			if (xsdname == null)
-				return typeof(object);
+				return null;
 			if (dicxsdname.ContainsKey(xsdname))
 			{
 				return dicxsdname[xsdname].getDefault();
