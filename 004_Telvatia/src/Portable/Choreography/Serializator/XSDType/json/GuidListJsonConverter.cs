@@ -20,7 +20,7 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType.json
 				reader.Read();
 
 					
-				if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
+				if (reader.TokenType == Newtonsoft.Json.JsonToken.String && reader.Value.ToString() != "")
 				{
 					string[] values = (reader.Value.ToString()).Split(';');
 					foreach (string v in values)
