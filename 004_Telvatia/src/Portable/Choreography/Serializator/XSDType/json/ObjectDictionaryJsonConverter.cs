@@ -20,6 +20,9 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType.json
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
+
 			Dictionary<string, Object> dic = new Dictionary<string, Object>();
 
 			int D = 1;

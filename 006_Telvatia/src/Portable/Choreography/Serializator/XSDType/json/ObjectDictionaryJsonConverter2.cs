@@ -33,6 +33,9 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType.json
 		/// </summary>
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
+
 			Dictionary<string, object> ret = new Dictionary<string, object>();
 			int c = 1;
 			do
