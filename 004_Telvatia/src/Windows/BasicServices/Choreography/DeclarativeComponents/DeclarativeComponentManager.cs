@@ -34,13 +34,13 @@ namespace Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents
         {
 
             DeclarativeComponent s = FromXmlDeclaration(doc);
-            s.Reiniciar(cho);
+            if (s != null) s.Reiniciar(cho);
         }
 
         public static void EliminarDeclarativeComponent(Choreographer cho, XmlDocument doc)
         {
             DeclarativeComponent s = FromXmlDeclaration(doc);
-            s.Terminate(cho);
+            if (s != null) s.Terminate(cho);
         }
 
         /// <summary>
