@@ -63,6 +63,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents
         {
             // p is only set by Start, so Terminate before Initialize throws.
             p.Kill();
+            p.Dispose();
             Choreographer.SendLogMessage(1,"Finalizado Proceso " + name);
         }
 
