@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Telvatia.Windows.BasicServices.Choreography.ServicesProxy
 {
@@ -14,9 +15,9 @@ namespace Telvatia.Windows.BasicServices.Choreography.ServicesProxy
             {
                 if (_single == null)
                 {
-                    // getAllProxies is an iterator, so the cached sequence re-runs discovery and
-                    // builds new proxies on each enumeration.
-                    _single = Portable.Choreography.ChoreographerEnvironment.ChoreographyEnvironment.getCurrentEnvironment<StandardChoreographyEnvironment>().ServicesProxy.getAllProxies<T>(_local);
+                    // getAllProxies is an iterator, so the sequence is materialized once and
+                    // the same proxies are returned on each enumeration.
+                    _single = Portable.Choreography.ChoreographerEnvironment.ChoreographyEnvironment.getCurrentEnvironment<StandardChoreographyEnvironment>().ServicesProxy.getAllProxies<T>(_local).ToList();
                 }
                 return _single;
             }
