@@ -103,6 +103,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.ServicesProxy
             catch (Exception e)
             {
                 Console.WriteLine("Target threw an exception!" + e.Message);
+                throw;
             }
         }
 
