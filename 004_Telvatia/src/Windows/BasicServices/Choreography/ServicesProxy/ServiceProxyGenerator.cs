@@ -6,7 +6,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.ServicesProxy
     public class ServiceProxyGenerator
     {
         /// <summary>
-        /// Interceptor that never calls a target and sets every return value to the int 0.
+        /// Interceptor that calls the real method when one exists and otherwise returns the default value of the return type.
         /// </summary>
         public class ServiceInterceptor : IInterceptor
         {
@@ -15,9 +15,18 @@ namespace Telvatia.Windows.BasicServices.Choreography.ServicesProxy
                 Console.WriteLine("Before target call");
                 try
                 {
-                    // Assigning int 0 fails for methods whose return type is not compatible with
-                    // int.
-                    invocation.ReturnValue = 0;
+                    if (invocation.MethodInvocationTarget != null && !invocation.MethodInvocationTarget.IsAbstract)
+                    {
+                        invocation.Proceed();
+                    }
+                    else
+                    {
+                        // No implementation to call: return the default value of the return type.
+                        Type returnType = invocation.Method.ReturnType;
+                        invocation.ReturnValue = returnType.IsValueType && returnType != typeof(void)
+                            ? Activator.CreateInstance(returnType)
+                            : null;
+                    }
                 }
                 catch (Exception e)
                 {
