@@ -96,7 +96,7 @@ namespace PMCode.Tests.Choreography
             var handler = new ChoreographyConfigFileHandler(config);
 
             Assert.Equal("Chor.1", handler.IdCoreografo);
-            Assert.Equal(0, handler.MaxThreads);
+            Assert.Equal(500, handler.MaxThreads);
             Assert.Equal(500, handler.MinThreads);
             Assert.True(handler.HotLoading);
             Assert.Equal(new[] { "./" }, handler.ClassPath);

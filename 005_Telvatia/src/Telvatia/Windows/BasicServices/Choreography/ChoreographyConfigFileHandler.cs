@@ -230,10 +230,10 @@ namespace Telvatia.Windows.BasicServices.Choreography
         {
             if (n != null)
             {
-                // On a failed parse TryParse sets def to 0, so an unparsable value yields 0, not
-                // the supplied default.
-                if (int.TryParse(n.InnerText, out def))
-                    return def;
+                // An unparsable value yields the supplied default.
+                int v;
+                if (int.TryParse(n.InnerText, out v))
+                    return v;
             }
             return def;
         }
