@@ -46,6 +46,8 @@ namespace Telvatia.Windows.BasicServices.Choreography.GUI
 
         public string TaskName = "ChoreographerStart";
 
+        private bool iniciado = false;
+
 
         public Visibility ChoreographerTabVisibility
         {
@@ -62,9 +64,14 @@ namespace Telvatia.Windows.BasicServices.Choreography.GUI
 
         public void Iniciar()
         {
+            if (iniciado)
+            {
+                return;
+            }
             WindowsChoreographyEnvironment win =new WindowsChoreographyEnvironment();
             Inicializacion();
             win.Start();
+            iniciado = true;
 
             if (TabContainer.Items.Count > 1 && ChoreographerTabVisibility==Visibility.Collapsed)
             {
@@ -124,7 +131,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.GUI
             {
                 if (ti != null)
                 {
-                    result.Add(ti.Header.ToString(), ti.Content as UserControl);
+                    result[ti.Header.ToString()] = ti.Content as UserControl;
                 }
 
             }
