@@ -27,7 +27,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.GUI
             {
                 if (ti != null)
                 {
-                    result.Add(ti.Header.ToString(), ti.Content as UserControl);
+                    result[ti.Header.ToString()] = ti.Content as UserControl;
                 }
 
             }
