@@ -256,7 +256,8 @@ namespace Telvatia.Windows.BasicServices.Choreography
 
         public override void ExecuteonDispatcher(Action a)
         {
-            new System.Windows.Controls.UserControl().Dispatcher.BeginInvoke(a);
+            Application app = Application.Current;
+            (app != null ? app.Dispatcher : Dispatcher.CurrentDispatcher).BeginInvoke(a);
         }
 
         public override void DoEvents()
