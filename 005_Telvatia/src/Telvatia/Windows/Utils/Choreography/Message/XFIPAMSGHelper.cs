@@ -74,10 +74,14 @@ namespace Telvatia.Windows.Utils.Choreography.Message
                     m.descripcion = met.Attributes["description"].Value;
 
                     // This return parameter is built from returntype and named method name plus
-                    // "Result", but it is never added to the method.
+                    // "Result", and is added to the method's results when returntype is not empty.
                     ServiceDescriptor.Parametro ret = new ServiceDescriptor.Parametro();
                     ret.tipo = met.Attributes["returntype"].Value;
                     ret.nombre = m.nombre + "Result";
+                    if (!string.IsNullOrEmpty(ret.tipo))
+                    {
+                        m.Resultados.Add(ret);
+                    }
 
                     m.pars = new List<ServiceDescriptor.Parametro>();
 
