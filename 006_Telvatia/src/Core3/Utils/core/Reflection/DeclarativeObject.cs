@@ -39,7 +39,7 @@ namespace Telvatia.Core3.Utils.core.Reflection
                 }
                 objetos[objeto.Name] = o;
             }
-            return null;
+            return objetos;
         }
 
         private static object InfiereSerializacion(object obj, string campo, object valor)
