@@ -16,12 +16,12 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType
 
 		public string Serializa(object d)
 		{
-			return d.ToString();
+			return Convert.ToString(d, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public object Deserializa(string d)
 		{
-			return Double.Parse(d);
+			return Double.Parse(d, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public object getDefault()

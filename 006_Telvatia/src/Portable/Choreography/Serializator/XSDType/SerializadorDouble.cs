@@ -19,12 +19,12 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType
 
         public string Serializa(object d)
         {
-            return d.ToString();
+            return Convert.ToString(d, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public object Deserializa(string d)
         {
-            return double.Parse(d);
+            return double.Parse(d, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public object getDefault()
