@@ -23,7 +23,7 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType.json
                 switch (reader.TokenType)
                 {
                     case JsonToken.String:
-                        string[] guids = reader.Value.ToString().Split(';');
+                        string[] guids = reader.Value.ToString() == "" ? new string[0] : reader.Value.ToString().Split(';');
                         foreach (var guid in guids)
                         {
                             if (guid != "")
