@@ -33,6 +33,7 @@ namespace Telvatia.Portable.Utils.Compression
             catch (System.Exception ex)
             {
                 string ms = ex.Message;
+                throw new System.Exception("Error Decompressing", ex);
             }
 
             return output.ToArray();
