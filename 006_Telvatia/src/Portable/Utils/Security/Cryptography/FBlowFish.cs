@@ -10,6 +10,8 @@ namespace Telvatia.Portable.Utils.Security.Cryptography
 
         static byte[] Clave = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
 
+        byte[] claveLocal;
+
         static UTF8Encoding enc = new UTF8Encoding();
 
 
@@ -34,14 +36,14 @@ namespace Telvatia.Portable.Utils.Security.Cryptography
         public static byte[] Encriptar(byte[] entrada, byte[] key)
         {
             FBlowFish p = new FBlowFish();
-            SetClave(key);
+            p.claveLocal = key;
             return p._CodificaByteArray(entrada);
         }
 
         public static byte[] Desencriptar(byte[] entrada, byte[] key)
         {
             FBlowFish p = new FBlowFish();
-            SetClave(key);
+            p.claveLocal = key;
             return p._DecodificaByteArray(entrada);
         }
 
@@ -78,7 +80,7 @@ namespace Telvatia.Portable.Utils.Security.Cryptography
 
         private byte[] _CodificaByteArray(byte[] entrada)
         {
-            Blowfish _b = new Blowfish(Clave);
+            Blowfish _b = new Blowfish(claveLocal ?? Clave);
             int dif = numerominimo - (entrada.Length % numerominimo);
             int size = entrada.Length + dif;
 
@@ -94,7 +96,7 @@ namespace Telvatia.Portable.Utils.Security.Cryptography
 
         private byte[] _DecodificaByteArray(byte[] entrada)
         {
-            Blowfish _b = new Blowfish(Clave);
+            Blowfish _b = new Blowfish(claveLocal ?? Clave);
 
             byte[] s = new byte[entrada.Length];
             _b.Decrypt(entrada, s, 0, 0, entrada.Length);
