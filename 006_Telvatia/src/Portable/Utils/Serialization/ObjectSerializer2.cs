@@ -32,7 +32,7 @@ namespace Telvatia.Portable.Utils.Serialization
 
         public static T JsonClone<T>(T obj, JsonSerializerSettings sett = null)
         {
-            return FromJson<T>(ToJson(obj, sett));
+            return FromJson<T>(ToJson(obj, sett), sett);
         }
         public static JObject CreateDynamicObjectFromJson(String json)
         {
@@ -45,6 +45,7 @@ namespace Telvatia.Portable.Utils.Serialization
             var binaryFormatter = new BinaryFormatter();
             MemoryStream memStr = new MemoryStream();
             binaryFormatter.Serialize(memStr, o);
+            memStr.Position = 0;
             return memStr;
         }
 
