@@ -52,13 +52,13 @@ namespace Telvatia.Portable.Utils
 				string yy = new string(chy);
 				int z;
                 // A run is compared numerically only when both runs are digits, so for "a10" and
-                // "a9" the runs "a" match and then 10 against 9 gives a positive result. int.Parse
-                // throws OverflowException on digit runs beyond int range.
+                // "a9" the runs "a" match and then 10 against 9 gives a positive result. Digit runs
+                // of any length are compared by value without leading zeros.
                 if (Char.IsDigit(chx[0]) && Char.IsDigit(chy[0]))   // si es un bloque de números
                 {
-                    int numx = int.Parse(xx);
-                    int numy = int.Parse(yy);
-                    z = numx.CompareTo(numy);
+                    string numx = new string(chx, 0, cx).TrimStart('0');
+                    string numy = new string(chy, 0, cy).TrimStart('0');
+                    z = numx.Length != numy.Length ? numx.Length.CompareTo(numy.Length) : System.Math.Sign(string.CompareOrdinal(numx, numy));
                 }
                 else
                 {
