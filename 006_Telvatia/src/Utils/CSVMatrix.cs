@@ -141,7 +141,7 @@ namespace Telvatia.Utils
 
         public bool Remove(KeyValuePair<Tuple<K1, K2>, V> item)
         {
-            return _dict.Remove(item.Key);
+            return ((ICollection<KeyValuePair<Tuple<K1, K2>, V>>)_dict).Remove(item);
         }
 
         public IEnumerator<KeyValuePair<Tuple<K1, K2>, V>> GetEnumerator()
