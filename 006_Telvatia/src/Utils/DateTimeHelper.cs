@@ -100,7 +100,6 @@ namespace Telvatia.Utils
 
                 for(int i=1;i<its.Count;i++)
                 {
-                    bool such = false;
                     IntervaloTiempo itnew = its[i];
 
                     for(int j=0;j<res.Count;j++)
@@ -108,13 +107,12 @@ namespace Telvatia.Utils
                         if(IntersectaIntervalo(itnew,res[j]))
                         {
                             itnew = new IntervaloTiempo(new DateTime(Math.Min(itnew.Inicio.Ticks, res[j].Inicio.Ticks),DateTimeKind.Local),new DateTime(Math.Max(itnew.Fin.Ticks, res[j].Fin.Ticks), DateTimeKind.Local));
-                            res[j] = itnew;
-                            such = true;
-                            break;
+                            res.RemoveAt(j);
+                            j = -1;
                         }
                     }
 
-                    if (!such) res.Add(itnew);
+                    res.Add(itnew);
                 }
             }
 
@@ -133,7 +131,7 @@ namespace Telvatia.Utils
 
                 if (IntervaloValido(itres))
                 {
-                    res.Add(it);
+                    res.Add(itres);
                 }
             }
 
