@@ -49,7 +49,7 @@ namespace Telvatia.Utils.Dictionary
                 {
                     foreach (ZipEntry e in z)
                     {
-                        if (e.FileName.StartsWith(folder))
+                        if (folder == "" || e.FileName.StartsWith(folder + "/"))
                         {
                             string key = getKeyfromZIPFileName(e.FileName, folder);
                             if (key != null) res.Add(key);
@@ -237,6 +237,7 @@ namespace Telvatia.Utils.Dictionary
             {
                 using (ZipFile z = new ZipFile(path))
                 {
+                    if (!z.ContainsEntry(getfilename(folder, key))) return false;
                     z.RemoveEntry(getfilename(folder, key));
                     z.Save();
                     z.Dispose();
