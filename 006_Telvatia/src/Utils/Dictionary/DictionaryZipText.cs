@@ -49,7 +49,7 @@ namespace Telvatia.Utils.Dictionary
                     {
                         // StartsWith with an empty folder matches every entry, so the root keeps
                         // only entries whose names have no slash.
-                        if (item.FileName.StartsWith(folder))
+                        if (folder == "" || item.FileName.StartsWith(folder + "/"))
                         {
                             string key = getKeyfromZIPFileName(item.FileName, folder);
                             if (key!=null) lista.Add(key);
@@ -89,8 +89,8 @@ namespace Telvatia.Utils.Dictionary
         }
 
         /// <summary>
-        /// Tries up to 10 times, sleeping between attempts. After 10 failures it only traces the
-        /// last error and never throws, so a caller cannot see that the write was lost.
+        /// Tries up to 10 times, sleeping between attempts. After 10 failures it traces the
+        /// last error and throws an IOException wrapping it.
         /// </summary>
         protected void addFile(string path,string folder, string key,object o)
         {
@@ -130,6 +130,7 @@ namespace Telvatia.Utils.Dictionary
             if (lasterror!=null)
             {
                 TraceTask.Write(this, "Error setting file (" + key + "):" + lasterror.Message + "\n" + lasterror.StackTrace, 0, TraceEventType.Error);
+                throw new IOException("Error setting file (" + key + ")", lasterror);
             }
         }
         private int RandomDelay()
@@ -224,7 +225,7 @@ namespace Telvatia.Utils.Dictionary
         }
 
 	    /// <summary>
-	    /// Always returns true, even when no entry of that name existed.
+	    /// Returns false when no entry of that name existed.
 	    /// </summary>
 	    private bool DeleteEntry(string path,string folder, string key)
         {
@@ -232,7 +233,9 @@ namespace Telvatia.Utils.Dictionary
             {
                 using (ZipFile zip = new ZipFile(path))
                 {
-                    zip.RemoveEntry(getfilename(folder, key));
+                    string name = getfilename(folder, key);
+                    if (zip[name] == null) return false;
+                    zip.RemoveEntry(name);
                     zip.Save();
                     zip.Dispose();
                 }
@@ -241,15 +244,18 @@ namespace Telvatia.Utils.Dictionary
         }
 
         /// <summary>
-        /// Opens the archive twice, once for the lookup and once for the read; the two calls do not
-        /// share one lock.
+        /// Opens the archive twice, once for the lookup and once for the read; the two calls
+        /// share one lock on this instance.
         /// </summary>
         public override bool TryGetValue(string key, out string value)
         {
-            bool exito = ContainsKey(key);
-            value = string.Empty;
-            if (exito) value = this[key];
-            return exito;
+            lock (this)
+            {
+                bool exito = ContainsKey(key);
+                value = string.Empty;
+                if (exito) value = this[key];
+                return exito;
+            }
         }
     }
 }
