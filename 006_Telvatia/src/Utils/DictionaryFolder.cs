@@ -81,6 +81,7 @@ namespace Telvatia.Utils
             }
 
             Directory.Delete(DPath, true);
+            Directory.CreateDirectory(DPath);
         }
 
         public override bool ContainsKey(string key)
@@ -97,6 +98,7 @@ namespace Telvatia.Utils
         {
             lock (this)
             {
+                if (!File.Exists(getpath(key))) return false;
                 File.Delete(getpath(key));
                 return true;
             }
