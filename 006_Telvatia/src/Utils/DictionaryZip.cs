@@ -153,6 +153,7 @@ namespace Telvatia.Utils
             if (laterror != null)
             {
                 TraceTask.Write(this,"Error setting data:" + laterror.Message + "\n" + laterror.StackTrace, 0,TraceEventType.Error);
+                throw laterror;
             }
         }
 
@@ -176,7 +177,7 @@ namespace Telvatia.Utils
         {
             switch (Serialization)
             {
-                case SerializationType.Text: return ObjectSerializer2.FromJson<Q>("\"" + Encoding.UTF8.GetString(o) + "\"");
+                case SerializationType.Text: return ObjectSerializer2.FromJson<Q>(JsonConvert.ToString(Encoding.UTF8.GetString(o)));
                 // strings
 
                 case SerializationType.JSON: return ObjectSerializer2.FromJson<Q>(Encoding.UTF8.GetString(o), JsonSettings);
@@ -235,6 +236,7 @@ namespace Telvatia.Utils
             if(laterror != null)
             {
                 TraceTask.Write(this,"Error setting file (" + key + "):" + laterror.Message + "\n" + laterror.StackTrace, 0, TraceEventType.Error); 
+                throw laterror;
             }
 
         }
@@ -268,6 +270,7 @@ namespace Telvatia.Utils
             } catch (Exception e)
             {
                 Trace.WriteLine("Error getting file (" + key + "):" + e.Message + "\n" + e.StackTrace);
+                throw;
             }
 
             return default(Q);
@@ -280,6 +283,7 @@ namespace Telvatia.Utils
 
         private string getKeyfromZIPFileName(string file, string folder)
         {
+            if (folder != "" && !file.StartsWith(folder + "/")) return null;
             string res = folder != "" ? file.Replace(folder + "/", "") : file;
             if (!res.Contains("/")) return res;
             else return null;
@@ -337,6 +341,7 @@ namespace Telvatia.Utils
             {
                 using (ZipFile zip = new ZipFile(path))
                 {
+                    if (zip[getfilename(folder, key)] == null) return false;
                     zip.RemoveEntry(getfilename(folder, key));
                     zip.Save();
                     zip.Dispose();

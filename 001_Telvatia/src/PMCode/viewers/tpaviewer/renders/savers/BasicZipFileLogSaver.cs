@@ -109,7 +109,8 @@ namespace PMCode.viewers.tpaviewer.renders.savers
                 if (IncludeTraceStats)
                 {
                     var tracestas = new TPATraceStats(template);
-                    dicTraceStats[tpa.Name] = tracestas.TraceStats;
+                    if (tracestas.TraceStats != null)
+                        dicTraceStats[tpa.Name] = tracestas.TraceStats;
                 }
 
                 if (IncludeEventsReferences)
