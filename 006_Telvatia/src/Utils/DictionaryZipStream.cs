@@ -55,7 +55,7 @@ namespace Telvatia.Utils
 
                     foreach (ZipEntry ze in zip.Entries)
                     {
-                        if (ze.FileName.StartsWith(folder))
+                        if (folder == "" || ze.FileName.StartsWith(folder + "/"))
                         {
                             string key = getKeyfromZIPFileName(ze.FileName, folder);
 
@@ -177,6 +177,7 @@ namespace Telvatia.Utils
             if (laterror != null)
             {
                 TraceTask.Write(this,"Error setting file (" + key + "):" + laterror.Message + "\n" + laterror.StackTrace, 0, System.Diagnostics.TraceEventType.Information);
+                throw new IOException("Error setting file (" + key + ")", laterror);
             }
         }
 
@@ -278,6 +279,7 @@ namespace Telvatia.Utils
                 {
                     DictionaryZip<object>.ConfigZipFileCompression(zip, CompresionType);
 
+                    if (zip[getfilename(folder, key)] == null) return false;
                     zip.RemoveEntry(getfilename(folder, key));
                     zip.Save();
                     zip.Dispose();
