@@ -77,8 +77,8 @@ namespace Telvatia.Utils.Geometry
                 // never count, and the cross-product comparison puts p on one side of the edge;
                 // each such crossing flips the result.
                 if ((newPoint.X < p.X) == (p.X <= oldPoint.X)
-                    && (p.Y - (long)p1.Y) * (p2.X - p1.X)
-                     < (p2.Y - (long)p1.Y) * (p.X - p1.X))
+                    && (p.Y - p1.Y) * (p2.X - p1.X)
+                     < (p2.Y - p1.Y) * (p.X - p1.X))
                 {
                     inside = !inside;
                 }
