@@ -30,7 +30,7 @@ namespace Telvatia.Utils.Geometry
         /// <param name="_corrDestino">Punto donde corta la recta devuelta</param>
         public Recta AcortarRecta(double _corrOrigen, double _corrDestino)
         {
-            Recta res = new Recta(Origen, Destino);
+            Recta res = new Recta(new Punto(Origen.X, Origen.Y), new Punto(Destino.X, Destino.Y));
             double cateto1 = Math.Abs(Origen.X - Destino.X);
             double cateto2 = Math.Abs(Origen.Y - Destino.Y);
             double hipotenusa = GeometriaHelper.CalculaHipotenusa(cateto1, cateto2);
@@ -159,7 +159,7 @@ namespace Telvatia.Utils.Geometry
                 Recta.EcuacionPrincipal ep = this.Ecuacion;
                 // Slope dy/dx from the Ecuacion coefficients, e.g. (0,0) to (2,4) gives 2; a
                 // vertical segment divides by zero and gives an infinite or NaN slope.
-                return new Recta.EcuacionPendiente() { Pendiente = ep.CoeficienteX / ep.CoeficienteY, Constante = ep.Constante };
+                return new Recta.EcuacionPendiente() { Pendiente = ep.CoeficienteX / ep.CoeficienteY, Constante = -ep.Constante / ep.CoeficienteY };
             }
         }
 
