@@ -70,9 +70,9 @@ namespace Telvatia.Utils
         {
             int n = x.Length;
             // Integer arithmetic is not used here because Kurtosis returns a double, but fewer
-            // than 3 values, and exactly 3 through the division by n - 3, need care; under 3
+            // than 3 values, and exactly 3 through the division by n - 3, need care; 3 or fewer
             // returns 0.
-            if (n >= 3) return (((n - 1) * ((n + 1) * Kurtosis(x) + 6)) / ((n - 2) * (n - 3)));
+            if (n > 3) return (((n - 1) * ((n + 1) * Kurtosis(x) + 6)) / ((n - 2) * (n - 3)));
             else return 0;
         }
 
