@@ -20,8 +20,11 @@ namespace Telvatia.Utils
 
         public void AddAction(Action a)
         {
-            // Enqueued outside the lock, while the worker dequeues without one.
-            AccionesPendientes.Enqueue(a);
+            // Enqueued under the same lock the worker takes to dequeue.
+            lock (AccionesPendientes)
+            {
+                AccionesPendientes.Enqueue(a);
+            }
             Start();
         }
 
@@ -31,16 +34,26 @@ namespace Telvatia.Utils
             {
                 lock (AccionesPendientes)
                 {
+                    if (started) return;
                     started = true;
                     CargaAsincrona = new Thread(new ThreadStart(() =>
                     {
-                        while (AccionesPendientes.Count > 0)
+                        while (true)
                         {
-                            AccionesPendientes.Dequeue()();
+                            Action siguiente;
+                            lock (AccionesPendientes)
+                            {
+                                if (AccionesPendientes.Count == 0)
+                                {
+                                    // Cleared after the queue drains, so the next AddAction starts a new
+                                    // thread.
+                                    started = false;
+                                    break;
+                                }
+                                siguiente = AccionesPendientes.Dequeue();
+                            }
+                            siguiente();
                         }
-                        // Cleared after the queue drains, so the next AddAction starts a new
-                        // thread.
-                        started = false;
                     }));
                     CargaAsincrona.Start();
                 }
