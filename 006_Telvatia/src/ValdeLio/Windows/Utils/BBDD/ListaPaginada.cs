@@ -71,11 +71,13 @@ namespace ValdeLio.Windows.Utils.BBDD
 
         public IEnumerator<T> GetEnumerator()
         {
+            index = -1;
             return this;
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
+            index = -1;
             return this;
         }
 
