@@ -51,6 +51,7 @@ namespace Telvatia.Windows.Utils.Net {
             if (uri.Contains(IDETHERNET)) r = r.Replace(IDETHERNET, getEthernetIPAddress().ToString());
             if (uri.Contains(IDWIRELESS)) r = r.Replace(IDWIRELESS, getWirelessIPAddress().ToString());
             if (uri.Contains(IDMACHINENAME)) r = r.Replace(IDMACHINENAME, getLocalMachineName());
+            if (uri.Contains(IDINTERNET)) r = r.Replace(IDINTERNET, getInternetActiveIPAddress());
             return r;
         }
 
@@ -152,12 +153,14 @@ namespace Telvatia.Windows.Utils.Net {
                 System.Net.WebRequest wr = System.Net.WebRequest.Create("http://checkip.dyndns.org");
                 // A null proxy sends the request directly, skipping any configured proxy.
                 wr.Proxy = null;
-                System.Net.WebResponse resp = wr.GetResponse();
-                System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream());
+                using (System.Net.WebResponse resp = wr.GetResponse())
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream()))
+                {
                 string response = sr.ReadToEnd();
                 // If the page layout differs from these exact markers, the HTML is returned
                 // largely unstripped.
                 return response.Replace("<html><head><title>Current IP Check</title></head><body>Current IP Address: ", string.Empty).Replace("</body></html>", string.Empty).Trim();
+                }
 
             }
             catch (Exception)
