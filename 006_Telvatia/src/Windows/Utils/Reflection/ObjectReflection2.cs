@@ -65,7 +65,7 @@ namespace Telvatia.Windows.Utils.Reflection {
             // before derived ones. The ContainsKey check then skips names already added.
             // t.GetProperties already includes inherited public properties, so each level adds
             // nothing beyond the ones that level itself declares.
-            if (t.BaseType != typeof(Object))
+            if (t.BaseType != null && t.BaseType != typeof(Object))
             {
                 atributos = getPropertiesdeObjetoHeredado(o, t.BaseType);
             }
@@ -109,7 +109,7 @@ namespace Telvatia.Windows.Utils.Reflection {
 
             for (int i = 0; i < fields.Length; i++)
             {
-                if (!atributos.ContainsKey(fields[i].Name))
+                if (!atributos.ContainsKey(fields[i].Name) && fields[i].GetIndexParameters().Length == 0)
                     atributos.Add(fields[i].Name, fields[i].GetValue(o));
             }
 
@@ -511,8 +511,11 @@ namespace Telvatia.Windows.Utils.Reflection {
             else
             {
                 // The fallback calls the property setter by its compiler-generated name. A null
-                // valor throws in CallFunction when it resolves argument types.
-                CallFunction(obj, "set_" + campo, new object[] { valor });
+                // valor is assigned through the property directly, since its type can't be resolved.
+                if (valor == null)
+                    obj.GetType().GetProperty(campo).SetValue(obj, null);
+                else
+                    CallFunction(obj, "set_" + campo, new object[] { valor });
             }
         }
 
@@ -669,6 +672,8 @@ namespace Telvatia.Windows.Utils.Reflection {
         public static object CallFunction(MethodInfo mi, object[] parametros) {
 
             object instance = CrearInstanciadeTipo(mi.ReflectedType.ToString());
+            if (instance == null)
+                return mi.Invoke(null, parametros);
             return CallFunction(instance, mi.Name, parametros);
 
         }
