@@ -26,6 +26,7 @@ namespace Telvatia.Windows.Utils.Serialization
                 fs.AddFrame(msgg);
             }
             fs.InfoFrame(CLOSESTREAM);
+            mxs.Position = 0;
             return mxs;
 
         }
