@@ -175,12 +175,24 @@ namespace Telvatia.Utils
         public static BitmapSource ConvertBitmap(System.Drawing.Bitmap source)
         {
             // Goes through a GDI bitmap handle and copies the whole image with no resizing.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                          source.GetHbitmap(),
+            IntPtr hBitmap = source.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                          hBitmap,
                           IntPtr.Zero,
                           Int32Rect.Empty,
                           BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Encodes the WPF image, as BMP by default, and decodes the bytes back with
         /// System.Drawing; a supplied encoder receives the frame, so pass a fresh one.
@@ -195,7 +207,8 @@ namespace Telvatia.Utils
                     enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new System.Drawing.Bitmap(outStream);
+                using (System.Drawing.Bitmap decoded = new System.Drawing.Bitmap(outStream))
+                    bitmap = new System.Drawing.Bitmap(decoded);
             }
             return bitmap;
         }
@@ -224,8 +237,8 @@ namespace Telvatia.Utils
             // An empty stream returns null instead of reaching the Bitmap constructor.
             if (mem.Length > 0)
             {
-                var t = new System.Drawing.Bitmap(mem);
-                return (GetISfromMemoryStream(t));
+                using (var t = new System.Drawing.Bitmap(mem))
+                    return (GetISfromMemoryStream(t));
             }
             return (null);
         }
@@ -255,7 +268,9 @@ namespace Telvatia.Utils
 
         public static bool ImageComparison(string firstImage, string secondImage)
         {
-            return ImageComparison(new Bitmap(firstImage), new Bitmap(secondImage));
+            using (Bitmap first = new Bitmap(firstImage))
+            using (Bitmap second = new Bitmap(secondImage))
+                return ImageComparison(first, second);
         }
         /// <summary>
         /// Returns true only when both images encode to the same PNG bytes, compared as Base64
@@ -381,6 +396,7 @@ namespace Telvatia.Utils
                 {
                     return newImage;
                 }
+                newImage.Dispose();
                 if (currentKilobytes > targetKilobytes * 1024)
                     sign_dec = -1;
                 else
@@ -457,14 +473,17 @@ namespace Telvatia.Utils
         }
 
         /// <summary>
-        /// Creates a bitmap of exactly the output size with the source's pixel format and DPI, then
-        /// stretches the whole source into it with bicubic interpolation; the aspect ratio is
-        /// whatever outW and outH give.
+        /// Creates a bitmap of exactly the output size with the source's pixel format (32bpp ARGB
+        /// for indexed sources) and DPI, then stretches the whole source into it with bicubic
+        /// interpolation; the aspect ratio is whatever outW and outH give.
         /// </summary>
         public static Image ScaleImage(Image img, int outW, int outH)
         {
 
-            Bitmap outImg = new System.Drawing.Bitmap(outW, outH, img.PixelFormat);
+            Bitmap outImg = new System.Drawing.Bitmap(outW, outH,
+                (img.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0
+                    ? System.Drawing.Imaging.PixelFormat.Format32bppArgb
+                    : img.PixelFormat);
             outImg.SetResolution(img.HorizontalResolution, img.VerticalResolution);
 
             Graphics g = Graphics.FromImage(outImg);
