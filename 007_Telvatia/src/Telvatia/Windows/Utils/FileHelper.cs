@@ -50,7 +50,8 @@ namespace Telvatia.Windows.Utils
         {
             foreach (var item in Directory.GetFiles(dir))
             {
-                TryDeleteFile(item, 3);
+                if (!TryDeleteFile(item, 3))
+                    throw new IOException("Could not delete file: " + item);
             }
             foreach (var item in Directory.GetDirectories(dir))
             {
