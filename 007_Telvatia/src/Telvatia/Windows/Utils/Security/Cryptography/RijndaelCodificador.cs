@@ -14,17 +14,16 @@ namespace Telvatia.Windows.Utils.Security.Cryptography {
         public static byte[] CrearClave(string k)
         {
             string clave = "1234567890123456";
-            if (k.Length == 16)
-                return Encoding.UTF8.GetBytes(k);
+            byte[] bytesClave = Encoding.UTF8.GetBytes(k);
+            if (bytesClave.Length == 16)
+                return bytesClave;
             else
             {
-                if (k.Length > 16)
+                if (bytesClave.Length > 16)
                 {
-                    clave = k.Substring(0, 16);
-                    return Encoding.UTF8.GetBytes(clave);
+                    return bytesClave.Take(16).ToArray();
                 }
-                clave = k + clave.Substring(0, 16 - k.Length);
-                return Encoding.UTF8.GetBytes(clave);
+                return bytesClave.Concat(Encoding.UTF8.GetBytes(clave).Take(16 - bytesClave.Length)).ToArray();
             }
         }
 
@@ -55,7 +54,7 @@ namespace Telvatia.Windows.Utils.Security.Cryptography {
                 bw.Close();
                 mem.Close();
             }
-            catch { }
+            catch { throw; }
             return mem.ToArray();
         }
 
@@ -83,7 +82,7 @@ namespace Telvatia.Windows.Utils.Security.Cryptography {
                 bw.Close();
                 mem.Close();
             }
-            catch { }
+            catch { throw; }
             return mem.ToArray();
         }
 
@@ -103,7 +102,7 @@ namespace Telvatia.Windows.Utils.Security.Cryptography {
                 bw.Close();
                 mem.Close();
             }
-            catch { }
+            catch { throw; }
             return mem.ToArray();
         }
 
@@ -123,7 +122,7 @@ namespace Telvatia.Windows.Utils.Security.Cryptography {
                 bw.Close();
                 mem.Close();
             }
-            catch { }
+            catch { throw; }
             return mem.ToArray();
         }
     }
