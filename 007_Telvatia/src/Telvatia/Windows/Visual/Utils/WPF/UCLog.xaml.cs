@@ -80,6 +80,20 @@ namespace Telvatia.Windows.Visual.Utils.WPF
             // Subscribes to LogApp.LogBase by default; set LogToTrace to another source or to null
             // to change that.
             LogToTrace = LogApp.LogBase;
+            // Listens only while the control is loaded, so a closed window is not kept alive by the log.
+            Loaded += (s, e) =>
+            {
+                if (_LogToTrace != null)
+                {
+                    _LogToTrace.OnMensajeAppRecibido -= LogBase_OnMensajeAppRecibido;
+                    _LogToTrace.OnMensajeAppRecibido += LogBase_OnMensajeAppRecibido;
+                }
+            };
+            Unloaded += (s, e) =>
+            {
+                if (_LogToTrace != null)
+                    _LogToTrace.OnMensajeAppRecibido -= LogBase_OnMensajeAppRecibido;
+            };
         }
         #endregion
 
