@@ -77,7 +77,7 @@ namespace ValdeLio.Windows.Serializacion
                     }
                     else
                     {
-                        cs[i] = WindowsObjectSerializer.ToXmlSerializedString(f.GetValue(obj));                                               
+                        cs[i] = f.GetValue(obj) == null ? string.Empty : WindowsObjectSerializer.ToXmlSerializedString(f.GetValue(obj));                                               
                     }
                 }
             return string.Join(" ", cs);
