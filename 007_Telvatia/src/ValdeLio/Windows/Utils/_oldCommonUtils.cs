@@ -20,6 +20,7 @@ using System.Diagnostics;
 using System.Xml.Serialization;
 using System.Net.Mail;
 using System.Threading.Tasks;
+using System.Runtime.InteropServices;
 
 namespace ValdeLio.Windows.Utils
 {
@@ -150,12 +151,23 @@ namespace ValdeLio.Windows.Utils
         /// <returns>Converted System.Windows.Media.ImageSource, ready to be used by any WPF Controlled</returns>
         public static BitmapSource ConvertBitmap(System.Drawing.Bitmap source)
         {
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                           source.GetHbitmap(),
-                           IntPtr.Zero,
-                           Int32Rect.Empty,
-                           BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hBitmap = source.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                               hBitmap,
+                               IntPtr.Zero,
+                               Int32Rect.Empty,
+                               BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
 
         public static Bitmap BitmapFromSource(BitmapSource bitmapsource, BitmapEncoder enc = null)
@@ -167,7 +179,10 @@ namespace ValdeLio.Windows.Utils
                     enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new System.Drawing.Bitmap(outStream);
+                using (System.Drawing.Bitmap streamBitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    bitmap = new System.Drawing.Bitmap(streamBitmap);
+                }
             }
             return bitmap;
         }
@@ -199,8 +214,10 @@ namespace ValdeLio.Windows.Utils
 
             if (mem.Length > 0)
             {
-                Bitmap i = new Bitmap(mem);
-                return GetISfromMemoryStream(i);
+                using (Bitmap i = new Bitmap(mem))
+                {
+                    return GetISfromMemoryStream(i);
+                }
             }
             else
                 return null;
@@ -229,7 +246,11 @@ namespace ValdeLio.Windows.Utils
 
         public static bool ImageComparison(string firstImage, string secondImage)
         {
-            return ImageComparison(new Bitmap(firstImage), new Bitmap(secondImage));
+            using (Bitmap first = new Bitmap(firstImage))
+            using (Bitmap second = new Bitmap(secondImage))
+            {
+                return ImageComparison(first, second);
+            }
         }
 
         public static bool ImageComparison(Bitmap firstImage, Bitmap secondImage)
@@ -318,6 +339,7 @@ namespace ValdeLio.Windows.Utils
 
                     return ii;
                 }
+                ii.Dispose();
 
                 if (currentSize > targetKilobytes * 1024)
                 {
@@ -580,10 +602,12 @@ namespace ValdeLio.Windows.Utils.Net
             client.Credentials = smptCredential;
             try
             {
-                MailMessage mm = new MailMessage(user.Trim(), destino.Trim());
-                mm.Subject = asunto;
-                mm.Body = cuerpo;
-                client.Send(mm);
+                using (MailMessage mm = new MailMessage(user.Trim(), destino.Trim()))
+                {
+                    mm.Subject = asunto;
+                    mm.Body = cuerpo;
+                    client.Send(mm);
+                }
 
             }
             catch (Exception ex)
@@ -591,6 +615,10 @@ namespace ValdeLio.Windows.Utils.Net
 
                 Console.WriteLine(ex.Message);
                 throw ex;
+            }
+            finally
+            {
+                client.Dispose();
             }
 
 
