@@ -1,5 +1,6 @@
 using Microsoft.CSharp;
 using Newtonsoft.Json;
+using Telvatia.Utils.Geometry;
 using Telvatia.Utils.Metadata;
 using Telvatia.Windows.Utils.Reflection;
 using System;
