@@ -200,35 +200,22 @@ namespace telvatia.pmapp.core.pmlog.layouts
                     $";component/{relPath}";
             }
 
-            Action a2 = () =>
-            {
-                var ts = Task.Factory.StartNew(() =>
-                {
-                    this.Enable();
-                    try
-                    {
-                        act();
-                    }
-                    catch (Exception ex)
-                    {
-                        Telvatia.Utils.TraceTask.Write(this, ex.Message, 0, System.Diagnostics.TraceEventType.Error);
-                    }
-                    finally
-                    {
-                        this.Disable();
-                    }
-
-                }); 
-            };
-
-            AddActionButton(id, a2, imagePath);
+            AddActionButton(id, InBackground(act), imagePath);
         }
         /// <summary>
         /// Same as AddBackgroundActionButton but takes an already loaded bitmap instead of a path.
         /// </summary>
         public void AddBackgroundActionImageButton(string id, Action act, BitmapImage? image = null)
         {
-            Action a2 = () =>
+            AddActionImageButton(id, InBackground(act), image);
+        }
+        /// <summary>
+        /// The click action of a background button: a task that runs Enable, act and Disable on the
+        /// worker thread and returns at once; an exception thrown by act is traced as an error.
+        /// </summary>
+        private Action InBackground(Action act)
+        {
+            return () =>
             {
                 var ts = Task.Factory.StartNew(() =>
                 {
@@ -248,8 +235,6 @@ namespace telvatia.pmapp.core.pmlog.layouts
 
                 });
             };
-
-            AddActionImageButton(id, a2, image);
         }
 
         public void AddActionButton(string id,Action act)
