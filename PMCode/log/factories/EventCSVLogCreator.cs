@@ -17,6 +17,7 @@ namespace PMCode.log.factories
         public const string VALUE = "VALUE";
         public const string START = "START";
         public const string END = "END";
+        private const string DATEFORMAT = "yyyy-MM-ddTHH:mm:ss.fffffff";
 
         public string Separator = ";";
 
@@ -41,14 +42,14 @@ namespace PMCode.log.factories
         {
             // Dates use an invariant sortable format with fractional seconds, so the file reads back
             // correctly with DateTime.TryParse.
-            string[] a = {id,start.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture), end.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture), code, value};
+            string[] a = {id,start.ToString(DATEFORMAT, CultureInfo.InvariantCulture), end.ToString(DATEFORMAT, CultureInfo.InvariantCulture), code, value};
 
             File.AppendAllLines(csvfile, new string[] { string.Join(Separator, a) });
         }
 
         public void AppendActivityEvent(string id, DateTime start, string code, string value)
         {
-            string[] a = { id, start.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture), "", code, value };
+            string[] a = { id, start.ToString(DATEFORMAT, CultureInfo.InvariantCulture), "", code, value };
 
             File.AppendAllLines(csvfile, new string[] { string.Join(Separator, a) });
         }
