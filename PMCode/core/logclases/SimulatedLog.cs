@@ -148,12 +148,12 @@ namespace PMCode.core.logclases
             // Execution counts are truncated to int, so fractional counts lose weight.
             var maxN = (int)execs.Sum();
             // ranNum lies in [0, maxN - 1]. The loop returns the first transition whose running
-            // count total reaches ranNum.
+            // count total exceeds ranNum.
             var ranNum = rnd.Next(0, maxN);
             for (int i = 0; i < execs.Count; i++)
             {
                 ranNum -= (int)execs[i];
-                if (ranNum <= 0)
+                if (ranNum < 0)
                     return trans[i];
             }
             // Reached only if the counts never cover ranNum, for example when every count is zero.

@@ -195,6 +195,12 @@ namespace PMCode.Tests.Logs
                 Assert.Equal(new[] { "D", "@End" }, acts.Skip(4));
                 Assert.Equal(t.Events[2].Start, t.Events[3].Start);
             }
+
+            // A branch taken once each way: both ways are simulated.
+            var branch = new PMCode.core.logclases.SimulatedLog(new PMCode.algorithm.PALIA.core.PALIAPlusAlgorithm(true).InfiereiTPAModel(SampleLogs.Sequences("A B", "A C")))
+                { From = new DateTime(2021, 1, 1), SimulationTime = TimeSpan.FromHours(1), InstancesPeriodicity = TimeSpan.FromMinutes(1) };
+            branch.InitSimulation();
+            Assert.Equal(new[] { "B", "C" }, branch.IterateTraces().Select(t => t.Events[2].ActivityName).Distinct().OrderBy(a => a));
         }
 
         [Fact]
