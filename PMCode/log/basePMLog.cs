@@ -31,7 +31,7 @@ namespace PMCode.log
 
             if (!ExistsTrace(ev.SampleId))
             {
-                var t = new PMTrace();
+                var t = NewTrace();
                 t.SampleId = ev.SampleId;
                 t.Append(ev);
 
@@ -45,6 +45,14 @@ namespace PMCode.log
                 this.addTrace(t);
                 return t;
             }
+        }
+
+        /// <summary>
+        /// The trace that InsertEventByStartTime creates for a new SampleId; a typed log gives its own trace type.
+        /// </summary>
+        protected virtual PMTrace NewTrace()
+        {
+            return new PMTrace();
         }
     }
 }
