@@ -109,6 +109,32 @@ namespace PMCode.Tests.Choreography
         }
 
         [Fact]
+        public void DeclaredProcessIsRestartedAndEndedThroughNewComponentsOfItsDeclaration()
+        {
+            using var tmp = new TempFolder();
+            string pids = tmp.File("pids");
+            string script = tmp.File("run.sh", "#!/bin/sh\necho $$ >> " + pids + "\nexec sleep 60\n");
+            System.IO.File.SetUnixFileMode(script, System.IO.UnixFileMode.UserRead | System.IO.UnixFileMode.UserExecute);
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<Process name='proc' enabled='true' path='" + script + "'/>");
+            Func<int> started = () => System.IO.File.Exists(pids) ? System.IO.File.ReadAllLines(pids).Length : 0;
+            Func<string, bool> gone = id => { try { return System.Diagnostics.Process.GetProcessById(int.Parse(id)).HasExited; } catch (ArgumentException) { return true; } };
+
+            DeclarativeComponentManager.InicializarDeclarativeComponents(null, doc);
+            WaitFor(() => started() == 1);
+            DeclarativeComponentManager.ReiniciarDeclarativeComponent(null, doc);
+            WaitFor(() => started() == 2);
+            string[] ids = System.IO.File.ReadAllLines(pids);
+            WaitFor(() => gone(ids[0]));
+            Assert.True(gone(ids[0]));
+            Assert.False(gone(ids[1]));
+
+            DeclarativeComponentManager.EliminarDeclarativeComponent(null, doc);
+            WaitFor(() => gone(ids[1]));
+            Assert.True(gone(ids[1]));
+        }
+
+        [Fact]
         public void ConfigWithRepeatedNameDropsEveryService()
         {
             var handler = new ChoreographyConfigFileHandler(@"<Choreography><Services>

@@ -28,7 +28,7 @@ namespace Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents
             InicializarDeclarativeComponents(cho, lservicios);
         }
         /// <summary>
-        /// Builds a new component from the XML, so it holds none of the state of the running one.
+        /// Builds a new component from the XML, which finds the running service or process by its name.
         /// </summary>
         public static void ReiniciarDeclarativeComponent(Choreographer cho, XmlDocument doc)
         {

@@ -1,4 +1,5 @@
 using Telvatia.Portable.Choreography;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Xml;
@@ -7,11 +8,13 @@ namespace Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents
 {
     /// <summary>
     /// External process started from the "path" attribute, with its working directory set to the
-    /// executable's folder.
+    /// executable's folder. The started process is kept under the component's name, so a component
+    /// built again from the same declaration terminates or restarts it.
     /// </summary>
     public class DeclarativeProcess : DeclarativeComponent
     {
-        private Process p = null;
+        private static Dictionary<string, Process> procesos = new Dictionary<string, Process>();
+        private Process p { get { return procesos.TryGetValue(name, out Process pr) ? pr : null; } set { procesos[name] = value; } }
 
         public DeclarativeProcess(XmlNode nod) : base(nod)
         {
@@ -61,14 +64,14 @@ namespace Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents
 
         public override void Terminate(Choreographer cho)
         {
-            // p is only set by Start, so Terminate before Initialize throws.
+            // p is only set by Start, so Terminate before any Start under this name throws.
             p.Kill();
             p.Dispose();
             Choreographer.SendLogMessage(1,"Finalizado Proceso " + name);
         }
 
         /// <summary>
-        /// Reiniciar on a component freshly built from XML has no process to kill.
+        /// Reiniciar on a component freshly built from XML kills the process started under its name.
         /// </summary>
         public override void Reiniciar(Choreographer cho)
         {
