@@ -14,7 +14,9 @@ namespace Telvatia.Windows.BasicServices.Choreography.GUI
 
         public GridChoreographer():base ()
         {
-            win.DefaultVisualContainer = new TabChoreographyVisualContainer();
+            TabChoreographyVisualContainer tabs = new TabChoreographyVisualContainer();
+            win.DefaultVisualContainer = tabs;
+            this.Children.Add(tabs);
         }
 
         public GridChoreographer(IChoreographyVisualContainer cont):base()
