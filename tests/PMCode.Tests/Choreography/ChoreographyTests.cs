@@ -9,6 +9,7 @@ using Telvatia.Portable.Choreography.Serializator.XSDType;
 using Telvatia.Windows.BasicServices.Choreography;
 using Telvatia.Windows.BasicServices.Choreography.DeclarativeComponents;
 using Telvatia.Windows.BasicServices.Choreography.ServicesProxy;
+using Telvatia.Windows.Utils.Choreography.Message;
 using Telvatia.Windows.Utils.Net;
 using Xunit;
 
@@ -175,6 +176,33 @@ namespace PMCode.Tests.Choreography
             Assert.Equal("Sum", back.Contenido.metodo);
             Assert.Equal(2.5, back.Contenido.parametros["x"]);
             Assert.Equal("t", back.Contenido.parametros["s"]);
+        }
+
+        public class Appointment
+        {
+            public DayOfWeek Day;
+            public int? Hour;
+        }
+
+        [Fact]
+        public void ObjectSentAsMessageComesBackWithEnumAndNullableMembers()
+        {
+            var msg = XFIPAMSGHelper.fromObject("a.b", "c.d", XFIPAMSGTipoProtocolo.request, new Appointment { Day = DayOfWeek.Friday, Hour = 9 });
+            var back = XFIPAMSGHelper.ToObject<Appointment>(XFIPAMSG.FromJson(msg.ToJson()));
+
+            Assert.Equal(DayOfWeek.Friday, back.Day);
+            Assert.Equal(9, back.Hour);
+        }
+
+        [Fact]
+        public void PropertiesOfAnIndexedObjectAreReadWithoutTheIndexer()
+        {
+            var list = new List<int> { 1, 2 };
+            Assert.Equal(2, Telvatia.Windows.Utils.Reflection.ObjectReflection.getPropertiesdeObjeto(list)["Count"]);
+            Assert.Equal(2, Telvatia.Windows.Utils.Reflection.ObjectReflection.getPropertiesdeObjetoHeredado(list)["Count"]);
+            Assert.Equal(2, Telvatia.Windows.Utils.Reflection.ObjectReflection2.getPropertiesdeObjetoHeredado(list)["Count"]);
+            Assert.Equal(2, Telvatia.Portable.Utils.PortableObjectReflection.getPropertiesdeObjeto(list)["Count"]);
+            Assert.Equal(2, Telvatia.Portable.Utils.PortableObjectReflection.getPropertiesdeObjetoHeredado(list)["Count"]);
         }
 
         [Theory]

@@ -150,7 +150,7 @@ namespace Telvatia.Portable.Utils
 				}
 				PropertyInfo[] atributos = t.GetProperties ();
 				for (int i = 0; i < atributos.Length; i++) {
-					if (!ret.ContainsKey (atributos [i].Name))
+					if (!ret.ContainsKey (atributos [i].Name) && atributos [i].GetIndexParameters ().Length == 0)
 						ret.Add (atributos [i].Name, atributos [i].GetValue (o, null));
 				}
 				return ret;
@@ -175,7 +175,7 @@ namespace Telvatia.Portable.Utils
 				Dictionary<string, object> ret = new Dictionary<string, object> ();
 				PropertyInfo[] atributos = o.GetType ().GetProperties ();
 				for (int i = 0; i < atributos.Length; i++) {
-					if (!ret.ContainsKey (atributos [i].Name))
+					if (!ret.ContainsKey (atributos [i].Name) && atributos [i].GetIndexParameters ().Length == 0)
 						ret.Add (atributos [i].Name, atributos [i].GetValue (o, null));
 				}
 				return ret;

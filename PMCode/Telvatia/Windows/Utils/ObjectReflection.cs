@@ -90,7 +90,7 @@ namespace Telvatia.Windows.Utils
                 for (int i = 0; i < pi.Length; i++)
                 {
 
-                    if (!properties.ContainsKey(pi[i].Name))
+                    if (!properties.ContainsKey(pi[i].Name) && pi[i].GetIndexParameters().Length == 0)
                         properties.Add(pi[i].Name, pi[i].GetValue(o));
                 }
                 return properties;
@@ -124,7 +124,7 @@ namespace Telvatia.Windows.Utils
                 PropertyInfo[] pi = o.GetType().GetProperties();
                 for (int i = 0; i < pi.Length; i++) {
 
-                    if (!properties.ContainsKey(pi[i].Name))
+                    if (!properties.ContainsKey(pi[i].Name) && pi[i].GetIndexParameters().Length == 0)
                         properties.Add(pi[i].Name, pi[i].GetValue(o));
                 }
                 return properties;
@@ -415,7 +415,7 @@ namespace Telvatia.Windows.Utils
                     // Convert.ChangeType needs the value to implement IConvertible unless it
                     // already has the target type; a null value becomes null, which a value-type
                     // member rejects.
-                    fi.SetValue(obj, Convert.ChangeType(valor, fi.FieldType));
+                    fi.SetValue(obj, ConvierteTipo(valor, fi.FieldType));
 
 
 
@@ -426,7 +426,7 @@ namespace Telvatia.Windows.Utils
                     if (pi != null)
                     {
 
-                        pi.SetValue(obj, Convert.ChangeType(valor, pi.PropertyType));
+                        pi.SetValue(obj, ConvierteTipo(valor, pi.PropertyType));
 
                     }
                     else//Todavía no existe el campo
@@ -437,6 +437,16 @@ namespace Telvatia.Windows.Utils
 
                     }
                 }
+            }
+
+            /// <summary>
+            /// Convert.ChangeType to the member type; a nullable member takes its underlying type
+            /// and an enum member its number.
+            /// </summary>
+            private static object ConvierteTipo(object valor, Type tipo)
+            {
+                tipo = Nullable.GetUnderlyingType(tipo) ?? tipo;
+                return tipo.IsEnum && valor != null ? Enum.ToObject(tipo, valor) : Convert.ChangeType(valor, tipo);
             }
 
         /// <summary>

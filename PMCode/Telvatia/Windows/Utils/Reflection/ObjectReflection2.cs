@@ -74,7 +74,7 @@ namespace Telvatia.Windows.Utils.Reflection {
 
             for (int i = 0; i < fields.Length; i++)
             {
-                if(!atributos.ContainsKey(fields[i].Name))
+                if(!atributos.ContainsKey(fields[i].Name) && fields[i].GetIndexParameters().Length == 0)
                     atributos.Add(fields[i].Name, fields[i].GetValue(o));
             }
 
