@@ -75,7 +75,7 @@ namespace PMCode.log.factories
                         if (val["START"]!="") //this is an event
                         {
                             // getBaseEvent may return null for an unparseable START; the following
-                            // indexer then throws and the whole load returns null.
+                            // indexer then throws, and the load passes that error on.
                             PMEvent e= getBaseEvent(val,res);
                             e[val[EventCSVLogCreator.CODE]] = val[EventCSVLogCreator.VALUE];
                         }
@@ -99,7 +99,7 @@ namespace PMCode.log.factories
                 return res;
             }
             catch (Exception e)
-            { return null; }
+            { throw; }
         }
 
         public IPMLog LoadCSV(params string[] csvfile)

@@ -106,6 +106,7 @@ namespace PMCode.Tests.Logs
             Assert.Equal("3", lazy.getTracebyId(ECSVIPMLog.DataTraceID)["version"]);
             Assert.Equal("ok", lazy.CorpusId);
             Assert.Equal(new[] { "_", "a" }, lazy.IterateTraces().Select(t => t.SampleId).OrderBy(s => s));
+            Assert.ThrowsAny<Exception>(() => new ECSVIPMLog(bad).Count());
         }
 
         [Fact]
