@@ -230,6 +230,10 @@ namespace PMCode.Tests.Choreography
                 Assert.Equal(v, ConvertidorTipoXSD.FromXSDType(text, xsd));
             }
             Assert.Equal(typeof(int), ConvertidorTipoXSD.FromXSDType(ConvertidorTipoXSD.ToXSDType(typeof(int))));
+
+            var custom = new Appointment { Day = DayOfWeek.Monday, Hour = 8 };
+            Assert.Equal(8, ((Appointment)ConvertidorTipoXSD.FromXSDType(ConvertidorTipoXSD.ToXSDType(custom, out _), typeof(Appointment))).Hour);
+            Assert.Equal(8, ((Appointment)ConvertidorTipoXSD2.FromXSDType(ConvertidorTipoXSD2.ToXSDType(custom, out _), typeof(Appointment))).Hour);
         }
     }
 }

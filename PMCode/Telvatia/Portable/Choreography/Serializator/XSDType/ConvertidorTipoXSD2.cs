@@ -33,7 +33,8 @@ namespace Telvatia.Portable.Choreography.Serializator.XSDType
 
         public static object FromXSDType(string s, Type tipo)
         {
-            return objser.Deserializar(s, ToXSDType(tipo));
+            // A type with no XSD serializer is read back from the JSON that Serializar writes for it.
+            return objser.Deserializar(s, ToXSDType(tipo) ?? "xs:" + tipo.AssemblyQualifiedName);
         }
 
         public static object DefaultFromXSDType(string t)
