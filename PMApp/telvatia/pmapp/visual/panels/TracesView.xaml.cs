@@ -150,7 +150,7 @@ namespace telvatia.pmapp.visual.panels
         /// A null sender counts as focused, and an unfocused sender changes nothing. A viewer with
         /// an iTPAModel lists that model's log, and otherwise its template is rebuilt as an
         /// InferredTPA. The name comparison keeps the current page when the same model is focused
-        /// again. A null engine empties the list.
+        /// again, unless a transition's traces were listed. A null engine empties the list.
         /// </summary>
         public void ShowTraces(TPAViewerEngine tve, UIElement sender)
         {
@@ -167,9 +167,11 @@ namespace telvatia.pmapp.visual.panels
                                     var itpa = tve.getITPAModel();
                                     if (itpa != null)
                                     {
-                                        if (LastVisualizedModel == null || LastVisualizedModel.Name != itpa.Name)
+                                        if (LastVisualizedModel == null || LastVisualizedModel.Name != itpa.Name || LastTransition != null)
                                         {
                                             LastVisualizedModel = itpa;
+                                            LastVisualizedTPA = null;
+                                            LastTransition = null;
                                             InitializePagination();
                                             ListiTraces(itpa);
                                         }
@@ -178,9 +180,11 @@ namespace telvatia.pmapp.visual.panels
                                     {
                                         var tpa = new InferredTPA(tve.getTemplate());
 
-                                        if (LastVisualizedTPA == null || LastVisualizedTPA.Name != tpa.Name)
+                                        if (LastVisualizedTPA == null || LastVisualizedTPA.Name != tpa.Name || LastTransition != null)
                                         {
                                             LastVisualizedTPA = tpa;
+                                            LastVisualizedModel = null;
+                                            LastTransition = null;
                                             InitializePagination();
                                             ListTraces(tpa);
                                         }
@@ -189,6 +193,7 @@ namespace telvatia.pmapp.visual.panels
                                 else
                                 {
                                     LastVisualizedTPA = null;
+                                    LastVisualizedModel = null;
                                     ListTraces(null);
                                 }
                             }
@@ -296,14 +301,14 @@ namespace telvatia.pmapp.visual.panels
         }
 
         /// <summary>
-        /// Full mode relists LastVisualizedTPA, and Transition mode relists it filtered by
-        /// LastTransition.
+        /// Full mode relists the listed model's log, or else LastVisualizedTPA, and Transition mode
+        /// relists LastVisualizedTPA filtered by LastTransition.
         /// </summary>
         void RefreshPageData()
         {
             switch (ActualState)
             {
-                case TracesViewState.Full: ListTraces(LastVisualizedTPA); break;
+                case TracesViewState.Full: if (LastVisualizedModel != null) ListiTraces(LastVisualizedModel); else ListTraces(LastVisualizedTPA); break;
                 case TracesViewState.Transition: ListTransitions(LastVisualizedTPA, LastTransition); break;
             }
         }
