@@ -219,6 +219,23 @@ namespace PMCode.Tests.Choreography
             Assert.Equal(match, ChoreographerAddressValidator.ValidaIdentificadorMulticast(pattern, id));
         }
 
+        class MosaicUser : Telvatia.Portable.Choreography.Message.Credentials.BasicCredentialManager
+        {
+            public override bool IsAutenticated(string login, string password) { return login == "u" && password == "k"; }
+            public override string getUserPermisions(string login) { return "processminer.mosaic"; }
+        }
+
+        [Theory]
+        [InlineData("processminer.mosaic.run", "k", true)]
+        [InlineData("processminer.mosaic", "bad", false)]
+        [InlineData("processminer.sphera", "k", false)]
+        [InlineData("processminer", "k", false)]
+        [InlineData("processminer.*", "k", false)]
+        public void CredentialGrantsOnlyResourcesInsideThePermission(string resource, string password, bool granted)
+        {
+            Assert.Equal(granted, new MosaicUser().EvaluateCredential(resource, "u", password));
+        }
+
         [Fact]
         public void XsdConvertersRoundTripEachType()
         {
