@@ -237,6 +237,12 @@ namespace PMCode.Tests.Choreography
         }
 
         [Fact]
+        public void StaticLoginWithNoPasswordSettingIsRefused()
+        {
+            Assert.False(new Telvatia.Portable.Choreography.Message.Credentials.StaticCredentialManager().EvaluateCredential("processminer.mosaic", "mosaic", "<MOSAIC_PASSWORD>"));
+        }
+
+        [Fact]
         public void XsdConvertersRoundTripEachType()
         {
             var values = new object[] { "s", 5, 2.5, 1.5f, true, new DateTime(2020, 1, 2, 3, 4, 5), new byte[] { 1, 2 }, 7L, new List<int> { 1, 2 } };
