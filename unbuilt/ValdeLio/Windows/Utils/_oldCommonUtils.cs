@@ -588,8 +588,9 @@ namespace ValdeLio.Windows.Utils.Net
     public class Email
     {
         public string SMTPHost = "smtp-mail.outlook.com";
-        public string user = "mailer@mail.example";
-        public string pass = "<PASSWORD>";
+        // The mail account is set by the caller.
+        public string user;
+        public string pass;
 
         public void Send(string destino, string asunto, string cuerpo)
         {
