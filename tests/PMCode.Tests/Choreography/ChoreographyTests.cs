@@ -164,7 +164,7 @@ namespace PMCode.Tests.Choreography
         [InlineData(true, true)]
         public void JsonCodifierRoundTripsMessage(bool compressed, bool encrypted)
         {
-            var codifier = new JsonXFIPAMSGCodifier(compressed, encrypted);
+            var codifier = new JsonXFIPAMSGCodifier(compressed, encrypted) { key = System.Text.Encoding.UTF8.GetBytes("clave del canal") };
             var msg = new XFIPAMSG("a.b", "c.d", XFIPAMSGTipoProtocolo.request, "Sum", new Dictionary<string, object> { { "x", 2.5 }, { "s", "t" } });
 
             byte[] bytes = codifier.Codificar(msg);
@@ -203,6 +203,21 @@ namespace PMCode.Tests.Choreography
             Assert.Equal(2, Telvatia.Windows.Utils.Reflection.ObjectReflection2.getPropertiesdeObjetoHeredado(list)["Count"]);
             Assert.Equal(2, Telvatia.Portable.Utils.PortableObjectReflection.getPropertiesdeObjeto(list)["Count"]);
             Assert.Equal(2, Telvatia.Portable.Utils.PortableObjectReflection.getPropertiesdeObjetoHeredado(list)["Count"]);
+        }
+
+        [Theory]
+        [InlineData("rijndael")]
+        [InlineData("blow")]
+        public void ChannelEncryptsWithItsConfiguredKey(string algorithm)
+        {
+            var channel = new Telvatia.Windows.BasicServices.Choreography.Communication.XFIPACommunicator { encryptionalgorithm = algorithm, encryptionkey = "0123456789abcdef" };
+            var msg = new XFIPAMSG("a.b", "c.d", XFIPAMSGTipoProtocolo.request, "Sum", new Dictionary<string, object> { { "x", 2.5 } });
+            byte[] bytes = channel.Codificar(msg);
+            Assert.DoesNotContain("Sum", System.Text.Encoding.UTF8.GetString(bytes));
+            Assert.Equal(msg.IdMensaje, channel.Decodificar(bytes).IdMensaje);
+
+            channel.encryptionalgorithm = "twofish";
+            Assert.Throws<NotSupportedException>(() => channel.Codificar(msg));
         }
 
         [Theory]

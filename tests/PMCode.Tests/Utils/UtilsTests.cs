@@ -157,6 +157,8 @@ namespace PMCode.Tests.Utils
         public void BlowfishAndRijndaelDecryptWhatTheyEncrypt()
         {
             string text = "mensaje de prueba, más de ocho bytes";
+            Assert.ThrowsAny<Exception>(() => FBlowFish.CodificaString(text));
+            FBlowFish.SetClave(Encoding.UTF8.GetBytes("clave de prueba"));
             string coded = FBlowFish.CodificaString(text);
             Assert.NotEqual(text, coded);
             Assert.Equal(text, FBlowFish.DecodificaString(coded));

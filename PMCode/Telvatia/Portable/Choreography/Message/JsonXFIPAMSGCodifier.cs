@@ -12,7 +12,10 @@ namespace Telvatia.Portable.Choreography.Message
 		public bool MensajeEncriptado = false;
 		private Encoding enc = Encoding.UTF8;
 
-		public static byte[] key = Encoding.UTF8.GetBytes("ABCDEFGHIJKLMNOP");
+		/// <summary>
+		/// The key of encrypted messages, set by the caller; both ends use the same one.
+		/// </summary>
+		public byte[] key;
 
 		public JsonXFIPAMSGCodifier()
 		{

@@ -8,7 +8,8 @@ namespace Telvatia.Portable.Utils.Security.Cryptography
     {
         public static int numerominimo = 8;
 
-        static byte[] Clave = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
+        // The key of the methods that take none, set by SetClave before they are used.
+        static byte[] Clave;
 
         byte[] claveLocal;
 

@@ -172,7 +172,11 @@ namespace Telvatia.Windows.BasicServices.Choreography.Communication
             }
         }
 
-        public static byte[] key = System.Text.Encoding.UTF8.GetBytes("ABCDEFGHIJKLMNOP");
+        /// <summary>
+        /// Channel key, set in the configuration as encryptionkey; both ends of a channel set the same one.
+        /// </summary>
+        public byte[] key;
+        public string encryptionkey { get { return key == null ? null : enc.GetString(key); } set { key = enc.GetBytes(value); } }
 
         public string encryptionalgorithm = NoneEncription;
 
@@ -189,10 +193,14 @@ namespace Telvatia.Windows.BasicServices.Choreography.Communication
                     break;
 
                 case AESAlgorithm:
+                case RijndaelAlgorithm:
                     return RijndaelCodificador.Encriptar(msg, key);
 
                 case BlowFishAlgorithm:
                     return FBlowFish.Encriptar(msg, key);
+
+                default:
+                    throw new NotSupportedException("Unknown encryption algorithm: " + encryptionalgorithm);
             }
             return msg;
         }
@@ -209,9 +217,12 @@ namespace Telvatia.Windows.BasicServices.Choreography.Communication
                 case NoneEncription:
                     break;
                 case AESAlgorithm:
+                case RijndaelAlgorithm:
                     return RijndaelCodificador.Desencriptar(msg, key);
                 case BlowFishAlgorithm:
                     return FBlowFish.Desencriptar(msg, key);
+                default:
+                    throw new NotSupportedException("Unknown encryption algorithm: " + encryptionalgorithm);
             }
             return msg;
         }

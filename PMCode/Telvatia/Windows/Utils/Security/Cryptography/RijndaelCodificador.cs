@@ -28,9 +28,10 @@ namespace Telvatia.Windows.Utils.Security.Cryptography {
         }
 
         /// <summary>
-        /// clave por defecto de la encriptacion, usado para interoperabilidad con otras aplicaciones
+        /// clave por defecto de la encriptacion, usado para interoperabilidad con otras aplicaciones;
+        /// la fija quien la use, no hay ninguna en el código
         /// </summary>
-        public static byte[] key = Encoding.UTF8.GetBytes("1234567890123456");
+        public static byte[] key;
 
         /// <summary>
         /// Encripta un dato con la clave dada
