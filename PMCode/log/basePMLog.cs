@@ -40,7 +40,8 @@ namespace PMCode.log
             }
             else
             {
-                var t = this.getTracebyId(ev.SampleId);
+                // Looked up as an IPMLog, so a typed log answers with its own stored trace.
+                var t = ((IPMLog)this).getTracebyId(ev.SampleId);
                 t.InsertByStartTime(ev);
                 this.addTrace(t);
                 return t;

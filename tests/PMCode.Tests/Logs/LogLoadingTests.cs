@@ -171,12 +171,15 @@ namespace PMCode.Tests.Logs
             log.InsertEventByStartTime(new PMEvent { SampleId = "1", ActivityName = "B", Start = new DateTime(2020, 1, 1, 10, 0, 0), End = new DateTime(2020, 1, 1, 10, 1, 0) });
             log.InsertEventByStartTime(new PMEvent { SampleId = "1", ActivityName = "A", Start = new DateTime(2020, 1, 1, 9, 0, 0), End = new DateTime(2020, 1, 1, 9, 1, 0) });
             log.addTrace(new PMTrace { SampleId = "2" });
+            (log as basePMLog)?.InsertEventByStartTime(new PMEvent { SampleId = "3", ActivityName = "B", Start = new DateTime(2020, 1, 1, 10, 0, 0) });
             (log as basePMLog)?.InsertEventByStartTime(new PMEvent { SampleId = "3", ActivityName = "A", Start = new DateTime(2020, 1, 1, 9, 0, 0) });
 
             IPMLog again = create(tmp.Path);
             Assert.Equal(log is basePMLog ? 3 : 2, again.Count());
             Assert.Equal(new[] { "1", "2", "3" }.Take((int)again.Count()), again.IterateTraces().Select(t => t.SampleId).OrderBy(s => s));
             Assert.Equal("A,B", Acts(again.getTracebyId("1")));
+            if (log is basePMLog)
+                Assert.Equal("A,B", Acts(again.getTracebyId("3")));
         }
 
         [Fact]
