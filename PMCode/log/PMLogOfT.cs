@@ -19,9 +19,8 @@ namespace PMCode.log
         PMTrace IPMLog.getTracebyId(string id) { return getTracebyId(id); }
         IEnumerable<PMTrace> IPMLog.IterateTraces() { return IterateTypedTraces(); }
         PMTrace IPMLog.InsertEventByStartTime(PMEvent ev) { return InsertEventByStartTime(ev); }
-        // Seen as a basePMLog or PMLog, the base insert creates a T and stores it through the typed addTrace.
+        // Seen as a basePMLog or PMLog, the base insert creates a T, which it stores through the IPMLog view above.
         protected override PMTrace NewTrace() { return Activator.CreateInstance<T>(); }
-        public override void addTrace(PMTrace t) { addTrace((T)t); }
 
         public virtual T this[string id]
         {

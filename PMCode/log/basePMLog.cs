@@ -35,15 +35,15 @@ namespace PMCode.log
                 t.SampleId = ev.SampleId;
                 t.Append(ev);
 
-                this.addTrace(t);
+                ((IPMLog)this).addTrace(t);
                 return t;
             }
             else
             {
-                // Looked up as an IPMLog, so a typed log answers with its own stored trace.
+                // Looked up and stored again as an IPMLog, so a typed log uses its own stored traces.
                 var t = ((IPMLog)this).getTracebyId(ev.SampleId);
                 t.InsertByStartTime(ev);
-                this.addTrace(t);
+                ((IPMLog)this).addTrace(t);
                 return t;
             }
         }
