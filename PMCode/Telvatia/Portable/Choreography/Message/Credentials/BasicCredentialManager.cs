@@ -11,8 +11,9 @@ namespace Telvatia.Portable.Choreography.Message.Credentials
 		{
 			if (IsAutenticated(login, password))
 			{
-				return ChoreographerAddressValidator.ValidaIdentificadorMulticast(getUserPermisions(login), ResourceID)
-					&& DentroDePermisos(getUserPermisions(login), ResourceID);
+				string permisos = getUserPermisions(login);
+				return ChoreographerAddressValidator.ValidaIdentificadorMulticast(permisos, ResourceID)
+					&& DentroDePermisos(permisos, ResourceID);
 			}
 			else
 				return false;
