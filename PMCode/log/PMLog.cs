@@ -22,7 +22,7 @@ namespace PMCode.log
             {
                 foreach (var item in this.IterateTraces())
                 {
-                    clon.addTrace(item.Clone() as PMTrace);
+                    clon.addTrace(item.Clone(true) as PMTrace);
                 }
             }
 

@@ -227,6 +227,9 @@ namespace PMCode.Tests.Logs
             Assert.Empty(plain.Events);
             Assert.Equal("v", plain["k"]);
             Assert.Equal(t.SampleId, plain.SampleId);
+
+            var log = SampleLogs.Sequences("A B");
+            Assert.Equal("A,B", Acts(log.Clone(true).IterateTraces().Single()));
         }
 
         [Fact]

@@ -90,6 +90,18 @@ namespace PMCode.Tests.Utils
             d.Remove("j");
             Assert.Equal(new[] { "k" }, d.Keys);
         }
+
+        [Fact]
+        public void ZipFilesDictionaryThrowsWhenTheArchiveCannotBeSaved()
+        {
+            using var tmp = new TempFolder();
+            var d = new Telvatia.Utils.Dictionary.DictionaryZipFiles(tmp.File("d.zip"), "F");
+            d["a"] = new byte[] { 1 };
+            Assert.Equal(new byte[] { 1 }, d["a"]);
+
+            var unwritable = new Telvatia.Utils.Dictionary.DictionaryZipFiles(System.IO.Path.Combine(tmp.Path, "missing", "d.zip"));
+            Assert.Throws<System.IO.IOException>(() => unwritable["a"] = new byte[] { 1 });
+        }
     }
 
     public class MetadataTests

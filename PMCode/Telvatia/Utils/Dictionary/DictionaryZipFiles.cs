@@ -2,8 +2,8 @@
  * A PersistentDictionary of byte arrays persisted as entries of the zip archive at DPath, each key
  * stored as the entry Folder/key, or just key when Folder is empty. Every operation opens the
  * archive afresh inside lock(this), so calls through one instance run one at a time, and each
- * write saves the archive. Writes are retried up to ten times and failures end only in a trace
- * message; reads return null on a missing key or any error.
+ * write saves the archive. Writes are retried up to ten times, and the last failure is traced and
+ * thrown as an IOException; reads return null on a missing key or any error.
  */
 using Ionic.Zip;
 using System;
@@ -67,7 +67,7 @@ namespace Telvatia.Utils.Dictionary
         public override byte[] this[string key]
         {
             get { return getFile(DPath, Folder, key); }
-            // Setting never throws for archive errors; see addFile's retry and trace.
+            // Archive errors throw after addFile's retries; see addFile.
             set { addFile(DPath, Folder, key, value); }
         }
         #region Metodos
@@ -128,10 +128,11 @@ namespace Telvatia.Utils.Dictionary
                 }
             }
 
-            // After ten failures only the last exception is traced; the caller gets no error.
+            // After ten failures the last exception is traced and thrown to the caller.
             if (exception != null)
             {
                 TraceTask.Write(this, "Error setting file (" + key + "):" + exception.Message + "\n" + exception.StackTrace, 0, TraceEventType.Error);
+                throw new IOException("Error setting file (" + key + ")", exception);
             }
         }
 

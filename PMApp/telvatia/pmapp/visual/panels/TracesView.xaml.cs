@@ -343,15 +343,16 @@ namespace telvatia.pmapp.visual.panels
         {
             if (lIds.SelectedItem != null)
             {
-                MessageBox.Show(GetSampleTextualInfo(lIds.SelectedValue.ToString()));
+                string info = GetSampleTextualInfo(lIds.SelectedValue.ToString());
+                if (info != "") MessageBox.Show(info);
             }
         }
 
         /// <summary>
         /// When an IVisualPatientSumary service is reachable, it is asked to show the summary and
         /// an empty string is returned. Otherwise the id's trace is looked up in
-        /// LastVisualizedTPA's log and its time text is returned, or an empty string when no TPA or
-        /// log is held.
+        /// LastVisualizedTPA's log and its time text is returned, or an empty string when no TPA,
+        /// log or trace of that id is held.
         /// </summary>
         string GetSampleTextualInfo(string sampleId)
         {
@@ -368,7 +369,7 @@ namespace telvatia.pmapp.visual.panels
                 if (LastVisualizedTPA != null)
                 {
                     if (LastVisualizedTPA.AssociatedPMLog is not null && LastVisualizedTPA.AssociatedPMLog.Value is not null && LastVisualizedTPA.AssociatedPMLog.Value.IterateTraces().Count() > 0)
-                        info = LastVisualizedTPA.AssociatedPMLog.Value.IterateTraces().FirstOrDefault(s => s.SampleId == sampleId).ToTimeString();
+                        info = LastVisualizedTPA.AssociatedPMLog.Value.IterateTraces().FirstOrDefault(s => s.SampleId == sampleId)?.ToTimeString() ?? "";
                 }
 
                 return info;
